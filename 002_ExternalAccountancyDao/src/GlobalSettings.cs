@@ -152,5 +152,25 @@ public class GlobalSettings
     {
         DaoGlobalSettings daoGlobalSettings = new DaoGlobalSettings();
         DataTable dt = daoGlobalSettings.GetSettings(null);
+        CompanyShortName = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_SHORT_NAME");
+        CompanyFullName = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_FULL_NAME");
+        CompanyTaxid = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_TAXID");
+        CompanyRegon = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_REGON");
+        CompanyPlace = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_PLACE");
+        CompanyZipcode = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_ZIPCODE");
+        CompanyPost = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_POST");
+        CompanyStreet = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_STREET");
+        CompanyBuildingNo = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_BUILDING_NO");
+        CompanyApartmentNo = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_APARTMENT_NO");
+        CompanyPhone = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_PHONE");
+        CompanyFax = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_FAX");
+        CompanyEmail = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_EMAIL");
+        CompanyWWW = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_WWW");
+        CompanyGios = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_GIOS");
+        CompanyEori = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_EORI");
+        CompanyCountryCode = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_COUNTRY_CODE");
+        CompanyTaxidCountryCode = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_TAXID_COUNTRY_CODE");
+        CompanyKrs = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_KRS");
+        CompanyGln = DaoGlobalSettings.GetSettingItem(dt, "ACC_COMPANY_GLN");
     }
 }
