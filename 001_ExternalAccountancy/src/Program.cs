@@ -1,9 +1,15 @@
 using System;
+using System.Configuration;
 using System.Windows.Forms;
 using ExternalAccountancy.Dao;
+using ExternalAccountancy.Dao.Common;
+using ExternalAccountancy.Forms;
 
 namespace ExternalAccountancy
 {
+    /// <summary>
+    /// The program's start: the licence check, the company's settings, the login and the main window.
+    /// </summary>
     internal static class Program
     {
         [STAThread]
@@ -25,6 +31,19 @@ namespace ExternalAccountancy
                 MessageBox.Show("Program nie jest zarejestrowany.", "ExternalAccountancy", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 return;
             }
+
+            Connection.CompanyName = ConfigurationManager.AppSettings["AppSettings.Company"];
+            Config.User = ConfigurationManager.AppSettings["AppSettings.DbUser"];
+            Config.Password = ConfigurationManager.AppSettings["AppSettings.DbPassword"];
+            ExternalSource.AllowedDocumentSources = ExternalSource.GetAllowedSources();
+
+            using (LoginForm login = new LoginForm())
+            {
+                if (login.ShowDialog() != DialogResult.OK)
+                    return;
+            }
+            GlobalSettings._Load();
+            Application.Run(new MainForm());
         }
     }
 }

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using ExternalAccountancy.Controls;
+using ExternalAccountancy.Dao;
+using ExternalAccountancy.Utils;
+
+namespace ExternalAccountancy.Forms
+{
+    /// <summary>
+    /// The main window: each screen docked in its own named tab page (the screens key their saved
+    /// state on Parent.Name). Closing it closes each screen, which stores its state, and saves the
+    /// user's settings.
+    /// </summary>
+    public class MainForm : Form
+    {
+        private readonly TabControl tabScreens = new TabControl { Name = "tabScreens", Dock = DockStyle.Fill };
+        private readonly List<BaseControl> screens = new List<BaseControl>();
+
+        public MainForm()
+        {
+            Text = string.Format("ExternalAccountancy - {0} - {1}", GlobalSettings.CompanyShortName, LogUser.Name);
+            ClientSize = new Size(1100, 700);
+            StartPosition = FormStartPosition.CenterScreen;
+            AddScreen("tpImportAccountDocuments", "Historia importów", null);
+            AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", null);
+            AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", null);
+            AddScreen("tpExportKSeFSessions", "Sesje KSeF", null);
+            Controls.Add(tabScreens);
+        }
+
+        private void AddScreen(string name, string caption, BaseControl screen)
+        {
+            TabPage page = new TabPage(caption) { Name = name };
+            tabScreens.TabPages.Add(page);
+            if (screen == null)
+                return;
+            screen.Dock = DockStyle.Fill;
+            page.Controls.Add(screen);
+            screens.Add(screen);
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            foreach (BaseControl screen in screens)
+            {
+                if (!screen.IsDisposed && !screen.Close())
+                {
+                    e.Cancel = true;
+                    return;
+                }
+            }
+            LogUser.UserSettings.Save();
+        }
+    }
+}
