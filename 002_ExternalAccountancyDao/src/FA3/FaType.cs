@@ -33,8 +33,7 @@ namespace ExternalAccountancy.Dao.FA3
         public TDataT P_6 { get; set; }
 
         /// <summary>
-        /// P_6 is a reference type, so this flag is not read by XmlSerializer; a null P_6 alone
-        /// omits it.
+        /// XmlSerializer sets this when it reads P_6, and writes P_6 only while it is true.
         /// </summary>
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool P_6Specified { get; set; }
