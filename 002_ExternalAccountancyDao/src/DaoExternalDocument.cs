@@ -1139,7 +1139,7 @@ namespace ExternalAccountancy.Dao
 		/// "#o"/"#d" stand for the customer's analytic account, "$" for the warehouse number, "@"
 		/// for the group name and "[...]" for a document property.
 		/// </summary>
-		private void StoreDecrees(DaoAccount dao,
+		internal void StoreDecrees(DaoAccount dao,
 			int accountDocId,
 			DateTime accountDate,
 			DaoAccountPatterns pattern,
@@ -2015,7 +2015,7 @@ namespace ExternalAccountancy.Dao
 					patternRegister.AmountType,
 					-1,
 					false,
-					0m,
+					0,
 					vatRegister_Id,
 					"", //numer dokumentu określany w procesie zapisu typu odwrotnego obciązenia
 					this.DocumetnType == 0 ? "S" : "Z",

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Xml;
-using ExternalAccountancy.Dao.Helpers;
 
 
 namespace ExternalAccountancy.Dao

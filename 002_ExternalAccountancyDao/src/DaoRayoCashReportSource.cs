@@ -32,8 +32,8 @@ public class DaoRayoCashReportSource
 
       try
       {
-        var rec = csvReader.CurrentRecord;
-        record = csvReader.Parser.RawRecord;
+        var rec = csvReader.Context.Record;
+        record = csvReader.Context.RawRecord;
 
         // Only the first row is checked for 8 columns; later short rows fail per row and are
         // recorded as errors.

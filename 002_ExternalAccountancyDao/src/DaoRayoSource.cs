@@ -58,8 +58,8 @@ namespace ExternalAccountancy.Dao
 
                     try
                     {
-                        string[] record = csv.CurrentRecord;
-                        raw = csv.Parser.RawRecord;
+                        string[] record = csv.Context.Record;
+                        raw = csv.Context.RawRecord;
                         if ((rows == 1) && (record.Length != 103))
                         {
                             firstRecord = true;

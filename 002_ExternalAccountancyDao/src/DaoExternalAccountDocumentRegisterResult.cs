@@ -5,7 +5,7 @@ namespace ExternalAccountancy.Dao
     /// <summary>
     /// Wynik rejestracji dokumentu w dzienniku sprzedaży.
     /// </summary>
-    public class DaoExternalInvoiceRegisterResult
+    public class DaoExternalAccountDocumentRegisterResult
     {
         /// <summary>
         /// -1 means no account document id has been assigned yet; check for it before using the id
@@ -64,5 +64,10 @@ namespace ExternalAccountancy.Dao
             get { return error; }
             set { error = value; }
         }
+
+        /// <summary>
+        /// Opis kontrahenta dodanego podczas rejestracji, null gdy nie dodano.
+        /// </summary>
+        public string NewCustomer { get; set; }
     }
 }
