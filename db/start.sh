@@ -20,7 +20,7 @@ echo "CREATE DATABASE '127.0.0.1:$DATA/eac_users.fdb'; CREATE OR ALTER USER EAC 
 for db in eac_company eac_attachment; do
   echo "CREATE DATABASE '127.0.0.1:$DATA/$db.fdb' USER 'EAC' PASSWORD 'eac' DEFAULT CHARACTER SET WIN1250;" | isql-fb -q
 done
-isql-fb -q -bail -user EAC -password eac -i "$here/schema.sql" "127.0.0.1:$DATA/eac_company.fdb"
-isql-fb -q -bail -user EAC -password eac -i "$here/seed.sql" "127.0.0.1:$DATA/eac_company.fdb"
-isql-fb -q -bail -user EAC -password eac -i "$here/attachment.sql" "127.0.0.1:$DATA/eac_attachment.fdb"
+isql-fb -q -bail -ch UTF8 -user EAC -password eac -i "$here/schema.sql" "127.0.0.1:$DATA/eac_company.fdb"
+isql-fb -q -bail -ch UTF8 -user EAC -password eac -i "$here/seed.sql" "127.0.0.1:$DATA/eac_company.fdb"
+isql-fb -q -bail -ch UTF8 -user EAC -password eac -i "$here/attachment.sql" "127.0.0.1:$DATA/eac_attachment.fdb"
 echo "databases ready in $DATA"
