@@ -19,9 +19,9 @@ public static class Helpers
         cmd.ExecuteNonQuery();
     }
 
-    public static DataTable ExecuteSqlDT(Connection c, string sql)
+    public static DataTable ExecuteSqlDT(Connection c, string sql, SortedList prms = null)
     {
-        using FbCommand cmd = CreateCommand(c, sql, null);
+        using FbCommand cmd = CreateCommand(c, sql, prms);
         using FbDataAdapter da = new FbDataAdapter(cmd);
         DataTable dt = new DataTable();
         da.Fill(dt);
@@ -31,9 +31,9 @@ public static class Helpers
     /// <summary>
     /// The first row, or null when the query returns none.
     /// </summary>
-    public static DataRow ExecuteSqlDr(Connection c, string sql)
+    public static DataRow ExecuteSqlDr(Connection c, string sql, SortedList prms = null)
     {
-        DataTable dt = ExecuteSqlDT(c, sql);
+        DataTable dt = ExecuteSqlDT(c, sql, prms);
         return dt.Rows.Count > 0 ? dt.Rows[0] : null;
     }
 
