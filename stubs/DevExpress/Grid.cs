@@ -306,22 +306,34 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public bool Focus() => Grid?.Focus() ?? false;
 
-        /// <summary>A print preview of the shown rows in the shown columns.</summary>
+        /// <summary>A print preview of the shown rows in the shown columns: A4 pages drawn as images,
+        /// since Mono's PrintPreviewDialog asks for an installed printer.</summary>
         public void ShowRibbonPrintPreview()
         {
             if (Grid == null) return;
-            using PrintDocument document = CreatePrintDocument();
-            using var dialog = new PrintPreviewDialog { Document = document, Width = 1000, Height = 750 };
+            var pages = new FlowLayoutPanel { Name = "pages", Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, BackColor = Color.Gray };
+            using var dialog = new Form { Text = "Podgląd wydruku", Width = 900, Height = 750, StartPosition = FormStartPosition.CenterParent };
+            int next = 0;
+            bool more = true;
+            while (more)
+            {
+                var page = new Bitmap(827, 1169);
+                using (Graphics g = Graphics.FromImage(page))
+                {
+                    g.Clear(Color.White);
+                    var e = new PrintPageEventArgs(g, new Rectangle(60, 60, 707, 1049), new Rectangle(0, 0, 827, 1169), null);
+                    more = PrintPage(e, ref next);
+                }
+                pages.Controls.Add(new PictureBox { Image = page, SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(10) });
+            }
+            dialog.Controls.Add(pages);
             dialog.ShowDialog(GridControl.FindForm());
+            foreach (PictureBox p in pages.Controls) p.Image.Dispose();
         }
 
-        private PrintDocument CreatePrintDocument()
+        private bool PrintPage(PrintPageEventArgs e, ref int next)
         {
             var columns = Grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
-            int next = 0;
-            var document = new PrintDocument();
-            document.BeginPrint += (s, e) => next = 0;
-            document.PrintPage += (s, e) =>
             {
                 Rectangle m = e.MarginBounds;
                 float scale = Math.Min(1f, m.Width / (float)Math.Max(1, columns.Sum(c => c.Width)));
@@ -339,10 +351,12 @@ namespace DevExpress.XtraGrid.Views.Grid
                 }
                 Line(c => c.HeaderText, bold);
                 for (; next < Grid.Rows.Count && y + height <= m.Bottom; next++)
-                    Line(c => Grid.Rows[next].Cells[c.Index].FormattedValue, Grid.Font);
-                e.HasMorePages = next < Grid.Rows.Count;
-            };
-            return document;
+                {
+                    int row = next;
+                    Line(c => Grid.Rows[row].Cells[c.Index].FormattedValue, Grid.Font);
+                }
+                return next < Grid.Rows.Count;
+            }
         }
     }
 }
