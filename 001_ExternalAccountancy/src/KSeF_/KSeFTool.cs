@@ -524,7 +524,7 @@ namespace ExternalAccountancy.KSeF_
                     closed => closed,
                     delay: TimeSpan.FromSeconds(5),
                     maxAttempts: 3,
-                    isTransientException: _ => true,
+                    shouldRetryOnException: _ => true,
                     cancellationToken: _cancellationToken);
         }
 
