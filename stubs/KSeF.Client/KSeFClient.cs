@@ -45,6 +45,8 @@ namespace KSeF.Client.Clients
             return Task.FromResult(new AuthenticationChallengeResponse { Challenge = challenge });
         }
 
+        /// <summary>Checks the enveloped signature against the certificate it carries and the challenge against the ones issued.
+        /// enforceXadesCompliance is not applied: SignatureService here signs with plain XML-DSig, without XAdES properties.</summary>
         public Task<SignatureResponse> SubmitXadesAuthRequestAsync(string signedXML, bool verifyCertificateChain = false, bool enforceXadesCompliance = false, CancellationToken cancellationToken = default)
         {
             var document = new XmlDocument { PreserveWhitespace = true };
@@ -102,7 +104,7 @@ namespace KSeF.Client.Clients
         {
             var session = new BatchSessionRecord
             {
-                Nip = NipOf(accessToken),
+                Nip = NipOf(accessToken, false),
                 Request = requestPayload,
                 Status = new SessionStatusResponse { Status = new StatusInfo { Code = 100, Description = "Sesja wsadowa rozpoczęta" } }
             };
@@ -136,7 +138,7 @@ namespace KSeF.Client.Clients
             BatchFileInfo batchFile = session.Request.BatchFile;
             try
             {
-                byte[] key = DecryptSessionKey(session.Request.Encryption);
+                byte[] key = DecryptSymmetricKey(session.Request.Encryption);
                 byte[] iv = Convert.FromBase64String(session.Request.Encryption.InitializationVector);
                 var zip = new MemoryStream();
                 foreach (BatchFilePartInfo part in batchFile.FileParts.OrderBy(p => p.OrdinalNumber))
@@ -336,7 +338,7 @@ namespace KSeF.Client.Clients
 
             string reference = NewReference("EX");
             string partFile = store.File("exports", reference, "part_1.zip.aes");
-            File.WriteAllBytes(partFile, Crypto.Aes256(true, zip.ToArray(), DecryptSessionKey(requestPayload.Encryption), Convert.FromBase64String(requestPayload.Encryption.InitializationVector)));
+            File.WriteAllBytes(partFile, Crypto.Aes256(true, zip.ToArray(), DecryptSymmetricKey(requestPayload.Encryption), Convert.FromBase64String(requestPayload.Encryption.InitializationVector)));
             DateTimeOffset now = DateTimeOffset.UtcNow;
             store.Write(new InvoiceExportStatusResponse
             {
@@ -387,21 +389,19 @@ namespace KSeF.Client.Clients
             return stored.Nip;
         }
 
-        private string NipOf(string accessToken) => NipOf(accessToken, false);
-
         private AuthOperation AuthOperationOf(string authenticationToken) =>
             store.Read<AuthOperation>("auth", Path.GetFileName(authenticationToken) + ".json");
 
         private BatchSessionRecord SessionOf(string reference, string accessToken)
         {
-            string nip = NipOf(accessToken);
+            string nip = NipOf(accessToken, false);
             BatchSessionRecord session = store.Read<BatchSessionRecord>("sessions", Path.GetFileName(reference), "session.json");
             if (session.Nip != nip)
                 throw new KsefApiException($"Sesja {reference} nie należy do kontekstu {nip}.", HttpStatusCode.Forbidden);
             return session;
         }
 
-        private byte[] DecryptSessionKey(EncryptionInfo encryption)
+        private byte[] DecryptSymmetricKey(EncryptionInfo encryption)
         {
             using RSA key = store.ServiceKey();
             return key.Decrypt(Convert.FromBase64String(encryption.EncryptedSymmetricKey), RSAEncryptionPadding.OaepSHA1);

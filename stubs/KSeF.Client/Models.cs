@@ -1,7 +1,6 @@
 // Stand-in for the KSeF client library (KSeF.Client): the models the project uses, with the members its calls
 // and the local KSeF store (KSeFClient.cs) need.
 using System.Xml.Linq;
-using KSeF.Client.Core.Models.Authorization;
 using KSeF.Client.Core.Models.Invoices;
 using KSeF.Client.Core.Models.Sessions;
 
