@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using ExternalAccountancy.Dao;
 using ExternalAccountancy.Dao.Common;
 using ExternalAccountancy.Forms;
+using ExternalAccountancy.KSeF_;
+using ExternalAccountancy.Utils;
 
 namespace ExternalAccountancy
 {
@@ -12,6 +14,9 @@ namespace ExternalAccountancy
     /// </summary>
     internal static class Program
     {
+        /// <summary>The one KSeF connection, shared by the KSeF forms.</summary>
+        public static KSeFTool ksefTool;
+
         [STAThread]
         public static void Main()
         {
@@ -44,6 +49,7 @@ namespace ExternalAccountancy
             }
             GlobalSettings._Load();
             Application.Run(new MainForm());
+            TemporaryFiles.DeleteAll();
         }
     }
 }
