@@ -263,7 +263,7 @@ namespace ExternalAccountancy.Dao
         /// <summary>
         /// Wczytywanie wzorcow z pliku
         /// </summary>
-        public static Dictionary<string, DaoAccountPatterns> Load(byte[] data, string desc)
+        public static Dictionary<string, DaoAccountPatterns> Load(byte[] data, string desc = null)
         {
             Dictionary<string, DaoAccountPatterns> list = new Dictionary<string, DaoAccountPatterns>();
             XmlDocument xml = new XmlDocument();

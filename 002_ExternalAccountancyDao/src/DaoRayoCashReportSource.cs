@@ -24,6 +24,7 @@ public class DaoRayoCashReportSource
 
     var csvReader = new CsvReader(reader);
     csvReader.Configuration.HasHeaderRecord = false;
+    csvReader.Configuration.Delimiter = ",";
     string record = "";
     csvReader.Configuration.IgnoreBlankLines = true;
     while (csvReader.Read())

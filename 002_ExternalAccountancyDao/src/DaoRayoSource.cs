@@ -49,6 +49,7 @@ namespace ExternalAccountancy.Dao
                 int rows = 0;
                 CsvHelper.CsvReader csv = new CsvHelper.CsvReader(reader);
                 csv.Configuration.HasHeaderRecord = false;
+                csv.Configuration.Delimiter = ",";
                 string raw = "";
                 csv.Configuration.IgnoreBlankLines = true;
                 while (csv.Read())

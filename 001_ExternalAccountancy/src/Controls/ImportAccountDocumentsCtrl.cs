@@ -26,16 +26,16 @@ namespace ExternalAccountancy.Controls {
             InitializeComponent();
 
             //Tworzenie menu importu dokumentów
-            miImportOptimaSale.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportOptimaSale);
-            miImportOptimaPurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportOptimaPurchase);
-            miImportJpkVat.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportJpkVat);
-            miImportJpkFa.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportJpkFa);
-            miImportRayoSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportRayoSalePurchase);
-            miImportRayoCashReport.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportRayoCashReport); ;
-            miImportVariantWindowsSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportVariantWindowsSalePurchase);
-            miImportWfMag.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportWfMag);
-            miImportKSeFSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportKSeFSalePurchase);
-            miImportJBRDMS.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.ImportJBRDMS);
+            miImportOptimaSale.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.OptimaSale);
+            miImportOptimaPurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.OptimaPurchase);
+            miImportJpkVat.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.JpkVat);
+            miImportJpkFa.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.JpkFa);
+            miImportRayoSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.Rayo);
+            miImportRayoCashReport.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.RayoCachReport); ;
+            miImportVariantWindowsSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.VariantWindowsSaleAndPurchase);
+            miImportWfMag.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.WfMag);
+            miImportKSeFSalePurchase.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.KSeFImport);
+            miImportJBRDMS.Visible = ExternalSource.AllowedDocumentSources.ContainsKey(ExternalSource.DocumentSourceType.JbrDms);
         }
 
         private void ImportAccountDocumentsCtrl_OnShown(object sender, EventArgs args) {
@@ -151,7 +151,7 @@ namespace ExternalAccountancy.Controls {
             // The KSeF source reads its invoices from the database instead of a file, so no dialog
             // is shown and ofd stays null. The later ofd! uses sit only on the non-KSeF branches,
             // where the dialog was created.
-            if (sourceType == ExternalSource.DocumentSourceType.ImportKSeFSalePurchase) {
+            if (sourceType == ExternalSource.DocumentSourceType.KSeFImport) {
                 res = true;
             } else {
 
@@ -159,36 +159,36 @@ namespace ExternalAccountancy.Controls {
 
                 // There is no default case, so an unlisted source opens the dialog with no filter.
                 switch (sourceType) {
-                    case ExternalSource.DocumentSourceType.ImportOptimaSale: {
+                    case ExternalSource.DocumentSourceType.OptimaSale: {
                         ofd.Filter = "Pliki Sprzdaży Optima xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportOptimaPurchase: {
+                    case ExternalSource.DocumentSourceType.OptimaPurchase: {
                         ofd.Filter = "Pliki Zakupu Optima xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportJpkVat: {
+                    case ExternalSource.DocumentSourceType.JpkVat: {
                         ofd.Filter = "Pliki JPK VAT xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportJpkFa: {
+                    case ExternalSource.DocumentSourceType.JpkFa: {
                         ofd.Filter = "Pliki JPK FA xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportRayoSalePurchase:
-                    case ExternalSource.DocumentSourceType.ImportRayoCashReport: {
+                    case ExternalSource.DocumentSourceType.Rayo:
+                    case ExternalSource.DocumentSourceType.RayoCachReport: {
                         ofd.Filter = "Pliki CSV|*.csv;*.txt";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportVariantWindowsSalePurchase: {
+                    case ExternalSource.DocumentSourceType.VariantWindowsSaleAndPurchase: {
                         ofd.Filter = "Pliki Variant Okna (sprzedaż, zakupy) xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportWfMag: {
+                    case ExternalSource.DocumentSourceType.WfMag: {
                         ofd.Filter = "Pliki Wf-Mag (sprzedaż, zakupy) xml|*.xml";
                         break;
                     }
-                    case ExternalSource.DocumentSourceType.ImportJBRDMS: {
+                    case ExternalSource.DocumentSourceType.JbrDms: {
                         ofd.Filter = "Pliki JBR DMS xml|*.xml";
                         break;
                     }
@@ -303,7 +303,7 @@ namespace ExternalAccountancy.Controls {
                     // Set back here because confirmation and selection dialogs follow, and the
                     // user works in them.
                     parent.Cursor = Cursors.Arrow;
-                    if (sourceType == ExternalSource.DocumentSourceType.ImportKSeFSalePurchase) {
+                    if (sourceType == ExternalSource.DocumentSourceType.KSeFImport) {
 
                         DaoKSeFImport daoKSeFImport = new DaoKSeFImport();
                         // The company tax id is compared without dashes and spaces, so "12-34 56"
@@ -368,7 +368,7 @@ namespace ExternalAccountancy.Controls {
                             MessageBox.Show("Brak nowych faktur z KSeF do zarejestrowania w RakSQL!", "Informacja", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         
-                    } else if (sourceType == ExternalSource.DocumentSourceType.ImportRayoCashReport) {
+                    } else if (sourceType == ExternalSource.DocumentSourceType.RayoCachReport) {
 
                         // Cash reports use their own selection and registration forms. The
                         // registration form does not receive the accounting mode.
@@ -509,11 +509,11 @@ namespace ExternalAccountancy.Controls {
         }
 
         private void miImportOptimaSale_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportOptimaSale);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.OptimaSale);
         }
 
         private void miImportOptimaPurchase_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportOptimaPurchase);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.OptimaPurchase);
         }
 
         private void filterListCtrl1_OnFilterExecute(object sender, EventArgs args) {
@@ -521,38 +521,38 @@ namespace ExternalAccountancy.Controls {
         }
 
         private void miImportJpkVat_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportJpkVat);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.JpkVat);
         }
 
         private void miImportJpkFa_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportJpkFa);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.JpkFa);
         }
 
         /// <summary>
         /// Bound to the Rayo sale/purchase menu item.
         /// </summary>
         private void miImportUnknown_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportRayoSalePurchase);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.Rayo);
         }
 
         private void miImportRayoCashReport_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportRayoCashReport);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.RayoCachReport);
         }
 
         private void miImportWindowsAppSalePurchase_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportVariantWindowsSalePurchase);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.VariantWindowsSaleAndPurchase);
         }
 
         private void miImportWfMag_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportWfMag);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.WfMag);
         }
 
         private void miImportKSeFSalePurchase_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportKSeFSalePurchase);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.KSeFImport);
         }
 
         private void miImportJBRDMS_Click(object sender, EventArgs e) {
-            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.ImportJBRDMS);
+            ImportFile(this, new Action(LoadList), ExternalSource.DocumentSourceType.JbrDms);
         }
     }
 }

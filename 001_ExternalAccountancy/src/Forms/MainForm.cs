@@ -22,7 +22,7 @@ namespace ExternalAccountancy.Forms
             Text = string.Format("ExternalAccountancy - {0} - {1}", GlobalSettings.CompanyShortName, LogUser.Name);
             ClientSize = new Size(1100, 700);
             StartPosition = FormStartPosition.CenterScreen;
-            AddScreen("tpImportAccountDocuments", "Historia importów", null);
+            AddScreen("tpImportAccountDocuments", "Historia importów", new ImportAccountDocumentsCtrl());
             AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", null);
             AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", null);
             AddScreen("tpExportKSeFSessions", "Sesje KSeF", null);
