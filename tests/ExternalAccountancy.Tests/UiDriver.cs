@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -7,15 +8,30 @@ using System.Windows.Forms;
 namespace ExternalAccountancy.Tests
 {
     /// <summary>
-    /// Runs a piece of the program on an STA thread with a message loop and acts on the windows it
-    /// opens: each tick hands the open forms to the script until the script returns true.
+    /// Runs a piece of the program on the STA thread of the runs with a message loop and acts on the
+    /// windows it opens: each tick hands the open forms to the script until the script returns true.
     /// </summary>
     internal static class UiDriver
     {
+        /// <summary>
+        /// Every run goes to one STA thread that outlives the runs: Mono's WinForms marshals
+        /// SynchronizationContext posts (a BackgroundWorker's progress and completion) to the thread
+        /// of its first message loop, so a program run on a later thread would never see them.
+        /// </summary>
+        private static readonly BlockingCollection<Action> runs = new BlockingCollection<Action>();
+        private static Thread uiThread;
+
         public static void Run(Action program, Func<Form[], bool> script, int timeoutMs = 60000)
         {
             Exception error = null;
-            Thread t = new Thread(() =>
+            var finished = new ManualResetEventSlim();
+            if (uiThread == null)
+            {
+                uiThread = new Thread(() => { foreach (Action run in runs.GetConsumingEnumerable()) run(); }) { IsBackground = true };
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.Start();
+            }
+            runs.Add(() =>
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
                 bool done = false;
@@ -34,15 +50,18 @@ namespace ExternalAccountancy.Tests
                     }
                 };
                 timer.Start();
+                // The pointer stays off the program's windows: X would otherwise send a window
+                // destroyed under it a crossing event that the next run's message loop meets.
+                Cursor.Position = new System.Drawing.Point(0, 0);
                 try { program(); }
                 catch (Exception ex) { error ??= ex; }
                 timer.Stop();
+                finished.Set();
             });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            if (!t.Join(timeoutMs))
+            if (!finished.Wait(timeoutMs))
             {
-                t.Abort();
+                uiThread.Abort();
+                uiThread = null;
                 throw new TimeoutException("The program did not end in time.");
             }
             if (error != null)
