@@ -1,38 +1,24 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace ExternalAccountancy.Tests
 {
     /// <summary>
-    /// Runs a piece of the program on the STA thread of the runs with a message loop and acts on the
-    /// windows it opens: each tick hands the open forms to the script until the script returns true.
+    /// Runs a piece of the program on an STA thread with a message loop and acts on the windows it
+    /// opens: each tick hands the open forms to the script until the script returns true.
     /// </summary>
     internal static class UiDriver
     {
-        /// <summary>
-        /// Every run goes to one STA thread that outlives the runs: Mono's WinForms marshals
-        /// SynchronizationContext posts (a BackgroundWorker's progress and completion) to the thread
-        /// of its first message loop, so a program run on a later thread would never see them.
-        /// </summary>
-        private static readonly BlockingCollection<Action> runs = new BlockingCollection<Action>();
-        private static Thread uiThread;
-
         public static void Run(Action program, Func<Form[], bool> script, int timeoutMs = 60000)
         {
             Exception error = null;
-            var finished = new ManualResetEventSlim();
-            if (uiThread == null)
+            Thread t = new Thread(() =>
             {
-                uiThread = new Thread(() => { foreach (Action run in runs.GetConsumingEnumerable()) run(); }) { IsBackground = true };
-                uiThread.SetApartmentState(ApartmentState.STA);
-                uiThread.Start();
-            }
-            runs.Add(() =>
-            {
+                OwnSynchronizationContext();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
                 bool done = false;
                 timer.Tick += (s, e) =>
@@ -50,22 +36,34 @@ namespace ExternalAccountancy.Tests
                     }
                 };
                 timer.Start();
-                // The pointer stays off the program's windows: X would otherwise send a window
-                // destroyed under it a crossing event that the next run's message loop meets.
-                Cursor.Position = new System.Drawing.Point(0, 0);
                 try { program(); }
                 catch (Exception ex) { error ??= ex; }
                 timer.Stop();
-                finished.Set();
             });
-            if (!finished.Wait(timeoutMs))
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            if (!t.Join(timeoutMs))
             {
-                uiThread.Abort();
-                uiThread = null;
+                t.Abort();
                 throw new TimeoutException("The program did not end in time.");
             }
             if (error != null)
                 throw new Exception("UI script failed", error);
+        }
+
+        /// <summary>
+        /// Mono's WinForms posts every SynchronizationContext callback (a BackgroundWorker's
+        /// progress and completion) through one control made by the first thread that made any
+        /// control; a run on a later thread gives it a control of its own, or it would never see
+        /// them. .NET has no such field and needs nothing.
+        /// </summary>
+        private static void OwnSynchronizationContext()
+        {
+            FieldInfo field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+            if (field == null) return;
+            Control control = new Control();
+            control.CreateControl();
+            field.SetValue(null, control);
         }
 
         public static T Find<T>(Form form, string name) where T : Control
