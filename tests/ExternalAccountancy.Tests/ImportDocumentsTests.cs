@@ -107,13 +107,14 @@ namespace ExternalAccountancy.Tests
         {
             string noPattern = null, badFile = null, summary = null, stackTrace = null;
             string patternPath = Convert.ToString(ScalarObject("SELECT PARAM_VALUE FROM EAC_GLOBAL_SETTINGS WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'"));
-            Sql("UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = '' WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'");
+            const string setPatternPath = "UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = @V WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'";
+            Sql(setPatternPath, "");
             try
             {
                 RunAs("admin",
                     new[] { Menu("miImportOptimaSale"), OpenFile("optima_sale.xml") },
                     Message(m => noPattern = m),
-                    new Func<Form[], bool>[] { forms => { Sql($"UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = '{patternPath}' WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'"); return true; } },
+                    new Func<Form[], bool>[] { forms => { Sql(setPatternPath, patternPath); return true; } },
                     new[] { Menu("miImportOptimaSale"), OpenFile("optima_bad.xml"), ErrorReport(m => badFile = m) },
                     Import<AccountDocumentsToImportForm>("miImportJpkFa", "jpk_fa_upr.xml"),
                     Summary(s => summary = s),
@@ -122,7 +123,7 @@ namespace ExternalAccountancy.Tests
             }
             finally
             {
-                Sql($"UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = '{patternPath}' WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'");
+                Sql(setPatternPath, patternPath);
             }
             Assert.Contains("Nie wskazano pliku wzorca!", noPattern);
             Assert.Equal("Brak definicji stawki VAT dla: 23,00|nieznana", badFile);
@@ -237,22 +238,24 @@ namespace ExternalAccountancy.Tests
             return (Read("Nowe"), Read("Pominięto już rejestrację"), Read("Błędy"), Read("Razem"));
         }
 
+        private static System.Collections.SortedList Value(string value) => value == null ? null : new System.Collections.SortedList { { "@V", value } };
+
         private static object ScalarObject(string sql, string value = null)
         {
             var c = new Connection();
             c.Open("company|DEMO");
-            try { return Helpers.ExecuteSqlDT(c, sql, value == null ? null : new System.Collections.SortedList { { "@V", value } }).Rows[0][0]; }
+            try { return Helpers.ExecuteSqlDT(c, sql, Value(value)).Rows[0][0]; }
             finally { c.Close(); }
         }
 
         private static int Scalar(string sql, string value) => Convert.ToInt32(ScalarObject(sql, value));
 
-        private static void Sql(string sql)
+        private static void Sql(string sql, string value = null)
         {
             var c = new Connection();
             c.Open("company|DEMO");
             var t = c.BeginWritableTransaction();
-            Helpers.ExecuteSql(c, sql);
+            Helpers.ExecuteSql(c, sql, Value(value));
             t.Commit();
             c.Close();
         }
