@@ -60,6 +60,7 @@ public class DaoOptimaPurchaseSource : DaoOptimaSourceBase
         result.TaxValues = [];
 
         result.CustomerType = "D";
+        result.DocumetnType = (int)DocumetnType.Purchase;
         result.CurrencyCode = "PLN";
         result.CurrencyRate = 1;
         result.CurrencyMultiple = 1;

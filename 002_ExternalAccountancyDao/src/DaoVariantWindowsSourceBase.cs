@@ -84,6 +84,7 @@ namespace ExternalAccountancy.Dao
                             {
                                 docType = DocTypes.PurchaseInvoice;
                                 retVal.CustomerType = "D";
+                                retVal.DocumetnType = (int)DocumetnType.Purchase;
                                 retVal.DocumentName = "ZAKUPY";
                                 retVal.DocumentCode = fvChild.InnerText;
                             }
