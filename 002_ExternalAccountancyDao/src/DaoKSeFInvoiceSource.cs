@@ -121,7 +121,8 @@ namespace ExternalAccountancy.Dao
 
                 foreach(DataRow refDr in DaoExternalDocument.GtuDictionary.Rows)
                 {
-                    gtuDict.Add(Convert.ToString(refDr["OZNACZENIE"]), refDr);
+                    // The dictionary stores "01".."13"; FA(3) names the codes "GTU_01".."GTU_13".
+                    gtuDict.Add("GTU_" + Convert.ToString(refDr["OZNACZENIE"]), refDr);
                 }
 
                 res.DocumentCode = Convert.ToString(dr["KOD"]);

@@ -27,8 +27,8 @@ using DevExpress.Spreadsheet.Charts;
 using static ExternalAccountancy.Dao.TimeTable;
 using System.Xml.Serialization;
 using System.Xml;
-using ExternalAccountancy.Dao.ExternalSource;
-using ExternalAccountancy.Utils.TemporaryFiles;
+using static ExternalAccountancy.Dao.ExternalSource;
+using static ExternalAccountancy.Utils.TemporaryFiles;
 
 namespace ExternalAccountancy.Controls
 {
@@ -654,7 +654,7 @@ namespace ExternalAccountancy.Controls
         {
             // Called without an id list, unlike the selected-rows item, which passes only status-1
             // ids.
-            ImportAccountDocumentsCtrl.ImportFile(this, LoadList, DocumentSourceType.KSeF);
+            ImportAccountDocumentsCtrl.ImportFile(this, LoadList, DocumentSourceType.KSeFImport);
         }
 
         /// <summary>
@@ -729,26 +729,27 @@ namespace ExternalAccountancy.Controls
 
                         string buyerName = faktura.Podmiot2.DaneIdentyfikacyjne.Nazwa.Value;
 
-                        // VAT is the sum of whichever P_13 fields are present, and net is gross
-                        // minus that sum. Example: P_15 = 123.00 and only P_13_1 = 23.00 give net
-                        // 100.00. With P_15 absent, gross is 0 and net comes out as minus the VAT.
-                        decimal vatAmount = 0;
-                        if (faktura.Fa.P_13_1 != null) vatAmount += faktura.Fa.P_13_1.Value;
-                        if (faktura.Fa.P_13_2 != null) vatAmount += faktura.Fa.P_13_2.Value;
-                        if (faktura.Fa.P_13_3 != null) vatAmount += faktura.Fa.P_13_3.Value;
-                        if (faktura.Fa.P_13_4 != null) vatAmount += faktura.Fa.P_13_4.Value;
-                        if (faktura.Fa.P_13_5 != null) vatAmount += faktura.Fa.P_13_5.Value;
-                        if (faktura.Fa.P_13_6_1 != null) vatAmount += faktura.Fa.P_13_6_1.Value;
-                        if (faktura.Fa.P_13_6_2 != null) vatAmount += faktura.Fa.P_13_6_2.Value;
-                        if (faktura.Fa.P_13_6_3 != null) vatAmount += faktura.Fa.P_13_6_3.Value;
-                        if (faktura.Fa.P_13_7 != null) vatAmount += faktura.Fa.P_13_7.Value;
-                        if (faktura.Fa.P_13_8 != null) vatAmount += faktura.Fa.P_13_8.Value;
-                        if (faktura.Fa.P_13_9 != null) vatAmount += faktura.Fa.P_13_9.Value;
-                        if (faktura.Fa.P_13_10 != null) vatAmount += faktura.Fa.P_13_10.Value;
-                        if (faktura.Fa.P_13_11 != null) vatAmount += faktura.Fa.P_13_11.Value;
+                        // Net is the sum of whichever P_13 fields (net per rate) are present, and
+                        // VAT is gross minus that sum. Example: P_15 = 123.00 and only P_13_1 =
+                        // 100.00 give VAT 23.00. With P_15 absent, gross is 0 and VAT comes out as
+                        // minus the net.
+                        decimal netAmount = 0;
+                        if (faktura.Fa.P_13_1 != null) netAmount += faktura.Fa.P_13_1.Value;
+                        if (faktura.Fa.P_13_2 != null) netAmount += faktura.Fa.P_13_2.Value;
+                        if (faktura.Fa.P_13_3 != null) netAmount += faktura.Fa.P_13_3.Value;
+                        if (faktura.Fa.P_13_4 != null) netAmount += faktura.Fa.P_13_4.Value;
+                        if (faktura.Fa.P_13_5 != null) netAmount += faktura.Fa.P_13_5.Value;
+                        if (faktura.Fa.P_13_6_1 != null) netAmount += faktura.Fa.P_13_6_1.Value;
+                        if (faktura.Fa.P_13_6_2 != null) netAmount += faktura.Fa.P_13_6_2.Value;
+                        if (faktura.Fa.P_13_6_3 != null) netAmount += faktura.Fa.P_13_6_3.Value;
+                        if (faktura.Fa.P_13_7 != null) netAmount += faktura.Fa.P_13_7.Value;
+                        if (faktura.Fa.P_13_8 != null) netAmount += faktura.Fa.P_13_8.Value;
+                        if (faktura.Fa.P_13_9 != null) netAmount += faktura.Fa.P_13_9.Value;
+                        if (faktura.Fa.P_13_10 != null) netAmount += faktura.Fa.P_13_10.Value;
+                        if (faktura.Fa.P_13_11 != null) netAmount += faktura.Fa.P_13_11.Value;
 
                         decimal grossAmount = faktura.Fa.P_15 != null ? faktura.Fa.P_15.Value : 0;
-                        decimal netAmount = grossAmount - vatAmount;
+                        decimal vatAmount = grossAmount - netAmount;
                         string currency = faktura.Fa.KodWaluty.ToString();
                         string? invoicingMode = "None";
                         // Enum name with only the first letter kept upper-case, e.g. KOR becomes
@@ -772,8 +773,8 @@ namespace ExternalAccountancy.Controls
                         int invoiceId = dao.InsertInvoiceHeader(tra, fileDate, issueDate,
                                 invoicingDate, acquisitionDate, ksefNumber,
                                 invoiceNumber, sellerNip, sellerName, buyerIdentifierType,
-                                buyerIdentifierValue, buyerName, vatAmount, grossAmount,
-                                netAmount, currency, invoicingMode, invoiceType,
+                                buyerIdentifierValue, buyerName, netAmount, grossAmount,
+                                vatAmount, currency, invoicingMode, invoiceType,
                                 formCodeSystemCode, formCodeSchemaVersion, formCodeValue,
                                 isSelfInvoicing, hasAttachment, invoiceHash, internalStatus, internalStatusDate, LogUser.Name, internalError);
 
@@ -1023,7 +1024,7 @@ namespace ExternalAccountancy.Controls
                 MessageBox.Show("Zaznacz przynajmniej jeden dokument z statusem \"Gotowe do rejestracji\"!", "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
-            else ImportAccountDocumentsCtrl.ImportFile(this, LoadList, DocumentSourceType.KSeF, ids);
+            else ImportAccountDocumentsCtrl.ImportFile(this, LoadList, DocumentSourceType.KSeFImport, ids);
         }
     }
 }
