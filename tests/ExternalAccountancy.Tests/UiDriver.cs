@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -17,6 +18,7 @@ namespace ExternalAccountancy.Tests
             Exception error = null;
             Thread t = new Thread(() =>
             {
+                OwnSynchronizationContext();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
                 bool done = false;
                 timer.Tick += (s, e) =>
@@ -47,6 +49,21 @@ namespace ExternalAccountancy.Tests
             }
             if (error != null)
                 throw new Exception("UI script failed", error);
+        }
+
+        /// <summary>
+        /// Mono's WinForms posts every SynchronizationContext callback (a BackgroundWorker's
+        /// progress and completion) through one control made by the first thread that made any
+        /// control; a run on a later thread gives it a control of its own, or it would never see
+        /// them. .NET has no such field and needs nothing.
+        /// </summary>
+        private static void OwnSynchronizationContext()
+        {
+            FieldInfo field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+            if (field == null) return;
+            Control control = new Control();
+            control.CreateControl();
+            field.SetValue(null, control);
         }
 
         public static T Find<T>(Form form, string name) where T : Control
