@@ -59,7 +59,15 @@ INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_FROM
 INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_FROM_DATE_OFFSET', '12');
 INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_IMP_ALLOW_MANUAL_ASSIGN', 'True');
 INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_AUTO_CHECK_SESSION_STATUS', 'False');
-INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_IMP_INVOICE_COMMENTS', '');
+INSERT INTO EAC_GLOBAL_SETTINGS (PARAM_NAME, PARAM_VALUE) VALUES ('ACC_KSEF_IMP_INVOICE_COMMENTS', 'Do wyjaśnienia z dostawcą' || ASCII_CHAR(10) || 'Duplikat faktury');
+
+-- KSeF document kinds given to downloaded invoices by their rules (DaoKSeFInvoiceKindRules XML); the codes are
+-- those of the posting patterns: purchase invoices FZ, and purchase corrections KFZ, which are ready at once.
+INSERT INTO EAC_KSEF_RODZAJE_DOK (ID, KOD, OPIS, REGULY) VALUES (1, 'FZ', 'Faktura zakupu',
+  '<DaoKSeFInvoiceKindRules><RulesMode>0</RulesMode><Rules><DaoKSeFInvoiceKindRule><Kind>Zakupy</Kind></DaoKSeFInvoiceKindRule></Rules></DaoKSeFInvoiceKindRules>');
+INSERT INTO EAC_KSEF_RODZAJE_DOK (ID, KOD, OPIS, REGULY) VALUES (2, 'KFZ', 'Korekta zakupu',
+  '<DaoKSeFInvoiceKindRules><RulesMode>0</RulesMode><Rules><DaoKSeFInvoiceKindRule><Kind>Zakupy</Kind><Types><string>KOR</string></Types><MarkInvoiceAsReadyToRegister>true</MarkInvoiceAsReadyToRegister></DaoKSeFInvoiceKindRule></Rules></DaoKSeFInvoiceKindRules>');
+SET GENERATOR EAC_KSEF_RODZAJE_DOK_ID_GEN TO 2;
 
 -- The host system: accounting years, contact kinds, the default trade contractor, dictionaries.
 INSERT INTO FI_LATA_OBRACHUNKOWE (ID, NUMER, DATA_POCZATKU, DATA_KONCA) VALUES (1, 2025, '2025-01-01', '2025-12-31');

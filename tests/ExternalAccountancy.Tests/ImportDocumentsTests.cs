@@ -164,7 +164,7 @@ namespace ExternalAccountancy.Tests
         /// <summary>Clicks an item of the screen's import menu (the history grid's context menu).</summary>
         private static Func<Form[], bool> Menu(string item) => forms => OnMain(forms, main =>
         {
-            ToolStripItem menuItem = UiDriver.Find<GridControl>(main, "dgList").ContextMenuStrip.Items[item];
+            ToolStripItem menuItem = HistoryGrid(main).ContextMenuStrip.Items[item];
             main.BeginInvoke(new Action(menuItem.PerformClick));
         });
 
@@ -218,17 +218,21 @@ namespace ExternalAccountancy.Tests
 
         /// <summary>The history list's rows, newest first.</summary>
         private static Func<Form[], bool>[] History(Action<List<DataRow>> read) => new Func<Form[], bool>[] { forms => OnMain(forms, main =>
-            read(((DataView)((BindingSource)UiDriver.Find<GridControl>(main, "dgList").DataSource).List).Cast<DataRowView>().Select(r => r.Row).ToList())) };
+            read(((DataView)((BindingSource)HistoryGrid(main).DataSource).List).Cast<DataRowView>().Select(r => r.Row).ToList())) };
 
         /// <summary>Double-clicks the error cell of the newest history row of the document.</summary>
         private static Func<Form[], bool> OpenError(string document) => forms => OnMain(forms, main =>
         {
-            DataGridView grid = UiDriver.Find<GridControl>(main, "dgList").Controls.OfType<DataGridView>().Single();
+            DataGridView grid = HistoryGrid(main).Controls.OfType<DataGridView>().Single();
             DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().First(r => (string)((DataRowView)r.DataBoundItem)["NR_DOK_ZRODLOWEGO"] == document);
             grid.CurrentCell = row.Cells["BLAD"];
             var args = new DataGridViewCellEventArgs(grid.Columns["BLAD"].Index, row.Index);
             main.BeginInvoke(new Action(() => typeof(DataGridView).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { args })));
         });
+
+        /// <summary>The history grid: the other screens in the main window have a "dgList" too.</summary>
+        private static GridControl HistoryGrid(MainForm main) =>
+            (GridControl)main.Controls.Find("tpImportAccountDocuments", true).Single().Controls.Find("dgList", true).Single();
 
         private static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
 

@@ -104,6 +104,7 @@ namespace ExternalAccountancy.Forms
         private void btnSaveGroups_Click(object sender, EventArgs e)
         {
             dgLines.EndEdit();
+            BindingContext[lines].EndCurrentEdit();
             DaoKSeFImport dao = new DaoKSeFImport();
             FbTransaction tra = null;
             try
