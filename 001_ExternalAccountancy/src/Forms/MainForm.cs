@@ -23,7 +23,7 @@ namespace ExternalAccountancy.Forms
             ClientSize = new Size(1100, 700);
             StartPosition = FormStartPosition.CenterScreen;
             AddScreen("tpImportAccountDocuments", "Historia importów", new ImportAccountDocumentsCtrl());
-            AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", null);
+            AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", new ImportKSeFInvoicesCtrl());
             AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", null);
             AddScreen("tpExportKSeFSessions", "Sesje KSeF", null);
             Controls.Add(tabScreens);
