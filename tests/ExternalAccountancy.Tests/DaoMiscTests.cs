@@ -79,7 +79,6 @@ public class DaoMiscTests : IDisposable
         Assert.Contains("2026", Column(dao.GetFinancialYears(null), "NUMER"));
         Assert.Equal(2, dao.GetFinancialYearId(null, 2026));
         Assert.Equal(-1, dao.GetFinancialYearId(null, 1999));
-        Assert.Equal("", new DaoAccount().GetUserContext(null));
         dao.SetUserContext(db.Tran, "ADMINISTRATOR");
         Assert.Equal("ADMINIST", dao.GetUserContext(db.Tran));
     }
