@@ -187,6 +187,14 @@ public class DaoKSeFExport : Connection
             Prms("@ID", sessionId, "@NUMER_REF", sessionRef)));
     }
 
+    /// <summary>
+    /// The session's status as KSeF reports it (see EAC_KSEF_SESJE.STATUS).
+    /// </summary>
+    public void UpdateSessionStatus(FbTransaction? trans, int sessionId, int status)
+    {
+        Run(trans, () => Helpers.ExecuteSql(this, "UPDATE EAC_KSEF_SESJE SET STATUS = @STATUS WHERE ID = @ID", Prms("@ID", sessionId, "@STATUS", status)));
+    }
+
     public void UpdateSessionComment(FbTransaction? trans, int sessionId, string comment)
     {
         Run(trans, () => Helpers.ExecuteSql(this, "UPDATE EAC_KSEF_SESJE SET KOMENTARZ = @KOMENTARZ WHERE ID = @ID", Prms("@ID", sessionId, "@KOMENTARZ", comment)));

@@ -1,7 +1,6 @@
 using DevExpress.Utils.Internal;
 using DevExpress.XtraGrid.Views.Grid;
 using ExternalAccountancy.Dao;
-using ExternalAccountancy.EntityModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -149,13 +149,7 @@ namespace ExternalAccountancy.Forms
                     // onlineInvoiceQr keeps whatever Prepare set.
                     if (certOfflineData != null)
                     {
-                        inv.onlineInvoiceQr = ksef.BuildCertificateVerificationUrl(certData: null,
-                                                                                   privateKeyPem: null,
-                                                                                   nip: GlobalSettings.CompanyTaxid.Trim().Replace("-", "").Replace(" ", ""),
-                                                                                   invoiceHashBase64Url: inv.sha,
-                                                                                   offlinePfxData: certOfflineData,
-                                                                                   privateKeyPemOffline: keyOfflineData,
-                                                                                   offlinePfxPasswordOffline: offlinePswd);
+                        inv.onlineInvoiceQr = ksef.BuildCertificateVerificationUrl(ksefUrl, ksefQrUrl, GlobalSettings.CompanyTaxid.Trim().Replace("-", "").Replace(" ", ""), inv.sha, certOfflineData, keyOfflineData, offlinePswd);
                     }
 
                     // The tuple is a value copy, so the changed link, QR and status only reach the

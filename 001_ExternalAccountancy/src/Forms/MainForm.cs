@@ -24,8 +24,8 @@ namespace ExternalAccountancy.Forms
             StartPosition = FormStartPosition.CenterScreen;
             AddScreen("tpImportAccountDocuments", "Historia importów", null);
             AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", null);
-            AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", null);
-            AddScreen("tpExportKSeFSessions", "Sesje KSeF", null);
+            AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", new ExportKSeFInvoicesCtrl());
+            AddScreen("tpExportKSeFSessions", "Sesje KSeF", new ExportKSeFSessionsCtrl());
             Controls.Add(tabScreens);
         }
 
