@@ -97,7 +97,7 @@ namespace ExternalAccountancy.Forms
 
                 lbMessage.Text = "Tworzenie linków do dokumentów..."; mrProgress.Position = 3; this.Update();
                 var xmls = new List<string>();
-                foreach (var key in xmlInvoices.Keys)
+                foreach (var key in xmlInvoices.Keys.ToList())
                 {
                     var inv = xmlInvoices[key];
                     // generowanie linku do faktury

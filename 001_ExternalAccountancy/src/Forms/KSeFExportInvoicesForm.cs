@@ -129,7 +129,7 @@ namespace ExternalAccountancy.Forms
 
                 List<string> xmls = new List<string>();
 
-                foreach (string key in xmlInvoices.Keys)
+                foreach (string key in xmlInvoices.Keys.ToList())
                 {
                     var inv = xmlInvoices[key];
 

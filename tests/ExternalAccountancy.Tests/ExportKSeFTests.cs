@@ -1,0 +1,299 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DevExpress.XtraGrid;
+using ExternalAccountancy.Controls;
+using ExternalAccountancy.Dao;
+using ExternalAccountancy.Dao.Common;
+using ExternalAccountancy.Forms;
+using Xunit;
+
+namespace ExternalAccountancy.Tests
+{
+    /// <summary>
+    /// Sending the host's sales invoices to KSeF (the local KSeF store of App.config), from the
+    /// program's start. Each test adds three host invoices of its own (GM_FS doc .. doc + 2, numbers
+    /// "FS/E/doc/0".."/2", seller the company, one line at 23%) and the test certificate of the
+    /// admin user, and removes them, their sessions and KSeF records afterwards.
+    /// </summary>
+    [Collection("Program")]
+    public class ExportKSeFTests : IDisposable
+    {
+        private readonly int doc = new Random().Next(1000000, 2000000000);
+        private readonly int lastSession;
+
+        public ExportKSeFTests()
+        {
+            DaoRegistration.SkipValidation = true;
+            Connection.CompanyName = "DEMO";
+            Config.User = "EAC";
+            Config.Password = "eac";
+            lastSession = Convert.ToInt32(Query("SELECT COALESCE(MAX(ID), 0) FROM EAC_KSEF_SESJE").Rows[0][0]);
+            new DaoUser().UpdateUserCert(null, 1, File.ReadAllBytes(Data("ksef-user-cert.pem")), File.ReadAllBytes(Data("ksef-user-key.pem")), "KSeF-test-123", null, null, null);
+            Sql($"INSERT INTO GM_MIARY (ID, SKROT) VALUES ({doc}, 'szt')");
+            Sql($"INSERT INTO GM_TOWARY (ID, JEDNOSTKA, ID_GTU_VAT) VALUES ({doc}, {doc}, 6)");
+            for (int i = 0; i < 3; i++)
+            {
+                Sql($@"INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, DATA_SPRZEDAZY, NIP_PLATNIKA, NAZWA_PELNA_PLATNIKA, NAZWA_SKROCONA_PLATNIKA, ULICA_PLATNIKA,
+                        NRDOMU_PLATNIKA, MIEJSCOWOSC_PLATNIKA, KOD_PLATNIKA, PANSTWO_PLATNIKA, WAL_WARTOSC_NETTO, WAL_KWOTA_VAT, WAL_WARTOSC_BRUTTO, ID_MAGAZYNU,
+                        OPERATOR, KSEF_TRYB, PLN_WARTOSC_NETTO, PLN_WARTOSC_BRUTTO)
+                    VALUES ({doc + i}, 'FS/E/{doc}/{i}', CURRENT_DATE, CURRENT_DATE, '111-111-11-11', 'Nabywca Spółka z o.o.', 'Nabywca', 'Długa', '5', 'Kraków',
+                        '30-001', 'Polska', 100, 23, 123, 1, 'ADMIN', 0, 100, 123)");
+                Sql($@"INSERT INTO GM_FSPOZ (ID, ID_GLOWKI, ID_TOWARU, ID_STAWKI, LP, SKROT_ALTERNATYWNY, NAZWA_ALTERNATYWNA, CENA_SP_WAL_NETTO_ALT,
+                        CENA_SP_WAL_BRUTTO_ALT, ILOSC_ALT) VALUES ({doc + i}, {doc + i}, {doc}, 12, 1, 'TEL-1', 'Telefon komórkowy', 50, 61.5, 2)");
+                Sql($"INSERT INTO GM_SPRZEDAZ_VAT (ID, ID_FS, TYP, ID_STAWKI, WARTOSC_STAWKI, NETTO, VAT, BRUTTO) VALUES ({doc + i}, {doc + i}, 3, 12, 23, 100, 23, 123)");
+            }
+        }
+
+        public void Dispose()
+        {
+            string docs = $"TYP = 'FS' AND ID_DOK BETWEEN {doc} AND {doc + 2}";
+            Sql($"DELETE FROM EAC_KSEF_SESJE WHERE ID IN (SELECT ID_SESJI FROM EAC_KSEF_SESJE_FAKT WHERE {docs})");
+            Sql($"DELETE FROM EAC_KSEF_SESJE_FAKT WHERE {docs}");
+            Sql($"DELETE FROM EAC_KSEF_SESJE S WHERE S.ID > {lastSession} AND NOT EXISTS (SELECT 1 FROM EAC_KSEF_SESJE_FAKT F WHERE F.ID_SESJI = S.ID)");
+            Sql($"DELETE FROM GM_KSEF WHERE ID_FS BETWEEN {doc} AND {doc + 2}");
+            Sql($"DELETE FROM GM_SPRZEDAZ_VAT WHERE ID_FS BETWEEN {doc} AND {doc + 2}");
+            Sql($"DELETE FROM GM_FSPOZ WHERE ID_GLOWKI BETWEEN {doc} AND {doc + 2}");
+            Sql($"DELETE FROM GM_FS WHERE ID BETWEEN {doc} AND {doc + 2}");
+            Sql($"DELETE FROM GM_TOWARY WHERE ID = {doc}");
+            Sql($"DELETE FROM GM_MIARY WHERE ID = {doc}");
+            Sql("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1");
+        }
+
+        [Fact]
+        public void CreateSessionAndSend_ThenFetchStatuses_ThenOpenIt()
+        {
+            string upo = Path.GetTempFileName(), xml = Path.GetTempFileName();
+            File.Delete(upo);
+            File.Delete(xml);
+            Ui.Run(ui =>
+            {
+                MainForm main = ui.Start();
+                ExportKSeFSessionsCtrl sessions = ui.Screen<ExportKSeFSessionsCtrl>(main, "tpExportKSeFSessions");
+                ui.Post(sessions, () => Ui.Find<Button>(sessions, "btnImport").PerformClick());
+                Pick(ui, 0, 1);
+                Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes));
+
+                KSeFExportSessionForm session = ui.Wait<KSeFExportSessionForm>(timeoutMs: 60000);
+                Assert.Equal("Przetworzona; Wszystkie: 2; Przetworzone: 2; Błędne: 0; Pobrano UPO: 2", Texts(ui, session, "txtStatus", "lbAll", "lbSucessfully", "lbAllErrors", "lbHasUpo"));
+                Assert.Equal(new[] { 2, 0, 2, 2 }, new[] { "lbSucessfully", "lbAllErrors", "lbHasUpo", "lbAll" }.Select(tile => ui.Get(session, () =>
+                {
+                    Ui.Link(Ui.Find<LinkLabel>(session, tile));
+                    return Ui.Grid(session).Rows.Count;
+                })));
+
+                ui.Post(session, () => Ui.Cell(session, 0, "JEST_UPO"));
+                Assert.Contains("Czy chcesz otworzyć UPO", ui.Answer(DialogResult.No));
+                ui.FileDialog(upo);
+                ui.Post(session, () => Ui.Cell(session, 0, "JEST_XML"));
+                Assert.Contains("w widoku HTML?", ui.Answer(DialogResult.No));
+                ui.FileDialog(xml);
+
+                ui.Post(session, () =>
+                {
+                    Ui.Find<Control>(session, "txtComment").Text = "Wysyłka testowa";
+                    Ui.Find<Button>(session, "btnStoreComment").PerformClick();
+                });
+                Assert.Contains("Komentarz został zapisany.", ui.Answer(DialogResult.OK));
+                ui.Post(session, () => Ui.Find<Button>(session, "btnClose").PerformClick());
+                ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
+            });
+
+            DataRow[] invoices = Query($"SELECT F.*, S.STATUS SESJA, S.KOMENTARZ, K.NR_KSEF GM_NR_KSEF FROM EAC_KSEF_SESJE_FAKT F JOIN EAC_KSEF_SESJE S ON S.ID = F.ID_SESJI " +
+                $"LEFT JOIN GM_KSEF K ON K.ID_FS = F.ID_DOK WHERE F.TYP = 'FS' AND F.ID_DOK BETWEEN {doc} AND {doc + 2} ORDER BY F.ID_DOK").Rows.Cast<DataRow>().ToArray();
+            Assert.Equal(new[] { doc, doc + 1 }, invoices.Select(r => Convert.ToInt32(r["ID_DOK"])));
+            Assert.All(invoices, r => Assert.Equal((200, 200, "Wysyłka testowa", r["NR_KSEF"]), (Convert.ToInt32(r["STATUS_KSEF"]), Convert.ToInt32(r["SESJA"]), r["KOMENTARZ"], r["GM_NR_KSEF"])));
+            Assert.Contains(Convert.ToString(invoices[0]["NR_KSEF"]), File.ReadAllText(upo));
+            string hash = DaoKSeFExport.ComputeSha256Hash(File.ReadAllText(xml)).Replace('+', '-').Replace('/', '_').TrimEnd('=');
+            Assert.Equal($"/var/tmp/eac-ksef/qr/invoice/9876543210/{DateTime.Today:dd-MM-yyyy}/{hash}", invoices[0]["LINK_DO_DOKUMENTU"]);
+            var invoice = (Dao.FA3.Faktura)new System.Xml.Serialization.XmlSerializer(typeof(Dao.FA3.Faktura)).Deserialize(new StringReader(File.ReadAllText(xml)));
+            Assert.Equal(("9876543210", "1111111111", $"FS/E/{doc}/0", 100m, 23m, 123m, "GTU_06"), (invoice.Podmiot1.DaneIdentyfikacyjne.NIP, invoice.Podmiot2.DaneIdentyfikacyjne.NIP,
+                invoice.Fa.P_2.Value, invoice.Fa.P_13_1.Value, invoice.Fa.P_14_1.Value, invoice.Fa.P_15.Value, invoice.Fa.FaWiersz[0].GTU.ToString()));
+            File.Copy(xml, "/tmp/kx-fa.xml", true);
+            File.Delete(upo);
+            File.Delete(xml);
+        }
+
+        /// <summary>
+        /// In the invoices picker: this test's invoices (searched by number), the given ones
+        /// selected, then Enter.
+        /// </summary>
+        private void Pick(Ui ui, params int[] rows)
+        {
+            KSeFInvoicesToExportForm picker = ui.Wait<KSeFInvoicesToExportForm>();
+            ui.Post(picker, () =>
+            {
+                FilterListCtrl filter = picker.Controls.Find("filterListCtrl1", true).OfType<FilterListCtrl>().Single();
+                ComboBox field = filter.Controls.OfType<ComboBox>().Single();
+                field.SelectedItem = field.Items.Cast<Utils.ObjectItem>().Single(i => i.StringId == "[T].NUMER");
+                TextBox keyword = filter.Controls.OfType<TextBox>().Single();
+                keyword.Text = $"FS/E/{doc}/";
+                Ui.Key(keyword, Keys.Enter);
+                DataGridView grid = Ui.Grid(picker);
+                grid.CurrentCell = grid[grid.Columns.Cast<DataGridViewColumn>().First(c => c.Visible).Index, rows[0]];
+                foreach (int row in rows)
+                    grid.Rows[row].Selected = true;
+                Ui.Key(grid, Keys.Enter);
+            });
+        }
+
+        private static string Texts(Ui ui, Form form, params string[] controls) =>
+            ui.Get(form, () => string.Join("; ", controls.Select(n => Ui.Find<Control>(form, n).Text)));
+
+        private static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
+
+        private static DataTable Query(string sql)
+        {
+            var c = new Connection();
+            c.Open("company|DEMO");
+            c.BeginWritableTransaction();
+            try { return Helpers.ExecuteSqlDT(c, sql); }
+            finally { c.CommitTransaction(); c.Close(); }
+        }
+
+        private static void Sql(string sql)
+        {
+            var c = new Connection();
+            c.Open("company|DEMO");
+            var t = c.BeginWritableTransaction();
+            Helpers.ExecuteSql(c, sql);
+            t.Commit();
+            c.Close();
+        }
+    }
+
+    /// <summary>
+    /// Drives the running program from the test's thread: waits for its windows and acts on them on
+    /// the program's thread (Post for what opens a modal window, Get for the rest).
+    /// </summary>
+    internal sealed class Ui
+    {
+        /// <summary>
+        /// Runs the program and the script. The program's dialogs are left to the finalizer, which
+        /// on Mono can't dispose a form whose thread has ended: the forms seen are kept from it.
+        /// </summary>
+        public static void Run(Action<Ui> script)
+        {
+            Exception error = null;
+            var seen = new HashSet<Form>();
+            var program = new Thread(() => { try { Program.Main(); } catch (Exception ex) { error = ex; } });
+            program.SetApartmentState(ApartmentState.STA);
+            program.Start();
+            var watcher = new System.Threading.Timer(_ => { lock (seen) seen.UnionWith(Forms()); }, null, 0, 50);
+            try
+            {
+                script(new Ui());
+            }
+            finally
+            {
+                foreach (Form f in Forms().AsEnumerable().Reverse())
+                    f.BeginInvoke((Action)(() => f.Close()));
+                if (!program.Join(30000))
+                    program.Abort();
+                watcher.Dispose();
+                lock (seen)
+                    foreach (Form f in seen)
+                        GC.SuppressFinalize(f);
+            }
+            if (error != null)
+                throw new Exception("The program failed", error);
+        }
+
+        /// <summary>A file dialog (Mono's own form): the path given as the file name, then Open or Save.</summary>
+        public void FileDialog(string path)
+        {
+            Form dialog = Wait<Form>(f => f.GetType().Name == "DialogForm");
+            Post(dialog, () =>
+            {
+                dialog.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+            });
+            for (int i = 0; i < 100 && Forms().Contains(dialog); i++)
+                Thread.Sleep(100);
+        }
+
+        public T Wait<T>(Func<T, bool> when = null, int timeoutMs = 30000) where T : Form
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(timeoutMs); DateTime.Now < end; Thread.Sleep(100))
+            {
+                T form = Forms().OfType<T>().FirstOrDefault(f => when == null || when(f));
+                if (form != null)
+                    return form;
+            }
+            throw new TimeoutException($"No {typeof(T).Name}; shown: " + string.Join(" | ", Forms().Select(f => Get(f, () => UiDriver.Texts(f)))));
+        }
+
+        /// <summary>A message box (Mono's own form): its text; answers it with the button of that result (Mono's captions).</summary>
+        public string Answer(DialogResult result)
+        {
+            Form box = Wait<Form>(f => f.GetType().Name == "MessageBoxForm");
+            string text = Get(box, () => UiDriver.Texts(box));
+            Post(box, () => box.Controls.OfType<Button>().First(b => b.Text == result.ToString()).PerformClick());
+            return text;
+        }
+
+        public MainForm Start()
+        {
+            LoginForm login = Wait<LoginForm>();
+            Post(login, () =>
+            {
+                UiDriver.Find<TextBox>(login, "txtLogin").Text = "admin";
+                UiDriver.Find<TextBox>(login, "txtPassword").Text = "admin";
+                UiDriver.Find<Button>(login, "btnOK").PerformClick();
+            });
+            return Wait<MainForm>();
+        }
+
+        /// <summary>Shows the screen's tab page; the screen loads on its first paint.</summary>
+        public T Screen<T>(MainForm main, string page) where T : Control
+        {
+            return Get(main, () =>
+            {
+                TabControl tabs = UiDriver.Find<TabControl>(main, "tabScreens");
+                tabs.SelectedTab = tabs.TabPages[page];
+                return tabs.SelectedTab.Controls.OfType<T>().Single();
+            });
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+        /// <summary>Enter on a cell of the grid: what the cell's button does.</summary>
+        public static void Cell(Control parent, int row, string column)
+        {
+            DataGridView grid = Grid(parent);
+            grid.CurrentCell = grid[column, row];
+            Key(grid, Keys.Enter);
+        }
+
+        public static DataGridView Grid(Control parent) => parent.Controls.Find("dgList", true).OfType<GridControl>().Single().Controls.OfType<DataGridView>().Single();
+
+        public void Post(Control c, Action action) => c.BeginInvoke(action);
+
+        public T Get<T>(Control c, Func<T> value)
+        {
+            IAsyncResult call = c.BeginInvoke(value);
+            if (!call.AsyncWaitHandle.WaitOne(20000))
+                throw new TimeoutException("The program's thread did not answer.");
+            return (T)c.EndInvoke(call);
+        }
+
+        /// <summary>A click on a link label's link.</summary>
+        public static void Link(LinkLabel label) =>
+            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { new LinkLabelLinkClickedEventArgs(label.Links[0]) });
+
+        /// <summary>A key pressed on a control, as its key handlers see it.</summary>
+        public static void Key(Control c, Keys key) =>
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(key) });
+
+        public static Form[] Forms()
+        {
+            try { return Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated && !f.IsDisposed).ToArray(); }
+            catch (InvalidOperationException) { return new Form[0]; }
+        }
+    }
+}
