@@ -119,6 +119,54 @@ namespace ExternalAccountancy.Tests
             File.Delete(xml);
         }
 
+        [Fact]
+        public void EmptySession_GetsInvoices_LosesOne_IsSent_AndAnotherIsDeleted()
+        {
+            Ui.Run(ui =>
+            {
+                MainForm main = ui.Start();
+                ExportKSeFSessionsCtrl sessions = ui.Screen<ExportKSeFSessionsCtrl>(main, "tpExportKSeFSessions");
+                ui.Post(sessions, () => Ui.Menu(sessions, "miCreateSession").PerformClick());
+                KSeFExportSessionForm session = ui.Wait<KSeFExportSessionForm>();
+                Assert.Equal("Niewysłana; Zarejestruj w KSeF", Texts(ui, session, "txtStatus", "btnCheckStatus"));
+                ui.Post(session, () => Ui.Find<Button>(session, "btnAddInvoice").PerformClick());
+                Pick(ui, 0, 1, 2);
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAll").Text == "Wszystkie: 3" && Ui.Forms().Length == 2);
+
+                ui.Post(session, () =>
+                {
+                    Ui.Grid(session).CurrentCell = Ui.Grid(session)["NUMER", 2];
+                    Ui.Menu(session, "miDelete").PerformClick();
+                });
+                Assert.Contains("Czy na pewno usunąć wybraną fakturę?", ui.Answer(DialogResult.Yes));
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAll").Text == "Wszystkie: 2");
+
+                ui.Post(session, () => Ui.Find<Button>(session, "btnCheckStatus").PerformClick());
+                Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes, 60000));
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbHasUpo").Text == "Pobrano UPO: 2" && Ui.Forms().Length == 2);
+                Assert.Equal("Przetworzona; Przetworzone: 2; Pobierz status KSeF", Texts(ui, session, "txtStatus", "lbSucessfully", "btnCheckStatus"));
+                ui.Post(session, () => Ui.Find<Button>(session, "btnClose").PerformClick());
+                ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
+
+                ui.Post(sessions, () => Ui.Menu(sessions, "miCreateSession").PerformClick());
+                KSeFExportSessionForm empty = ui.Wait<KSeFExportSessionForm>();
+                ui.Post(empty, () => Ui.Find<Button>(empty, "btnClose").PerformClick());
+                ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
+                int emptyId = Convert.ToInt32(Query("SELECT MAX(ID) FROM EAC_KSEF_SESJE").Rows[0][0]);
+                ui.Post(sessions, () =>
+                {
+                    DataGridView grid = Ui.Grid(sessions);
+                    grid.CurrentCell = grid["NUMER_REF", grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) == emptyId).Index];
+                    Ui.Menu(sessions, "miDelete").PerformClick();
+                });
+                Assert.Contains("Czy na pewno usunąć wybraną sesję?", ui.Answer(DialogResult.Yes));
+                ui.Wait<MainForm>(f => Ui.Grid(sessions).Rows.Cast<DataGridViewRow>().All(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) != emptyId));
+            });
+
+            Assert.Equal(new object[] { 200, 200, DBNull.Value }, Enumerable.Range(doc, 3).Select(id => Query(
+                $"SELECT (SELECT STATUS_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = {id}) FROM RDB$DATABASE").Rows[0][0]).ToArray());
+        }
+
         /// <summary>
         /// In the invoices picker: this test's invoices (searched by number), the given ones
         /// selected, then Enter.
@@ -221,7 +269,7 @@ namespace ExternalAccountancy.Tests
         {
             for (DateTime end = DateTime.Now.AddMilliseconds(timeoutMs); DateTime.Now < end; Thread.Sleep(100))
             {
-                T form = Forms().OfType<T>().FirstOrDefault(f => when == null || when(f));
+                T form = Forms().OfType<T>().FirstOrDefault(f => when == null || Try(() => when(f)));
                 if (form != null)
                     return form;
             }
@@ -229,9 +277,9 @@ namespace ExternalAccountancy.Tests
         }
 
         /// <summary>A message box (Mono's own form): its text; answers it with the button of that result (Mono's captions).</summary>
-        public string Answer(DialogResult result)
+        public string Answer(DialogResult result, int timeoutMs = 30000)
         {
-            Form box = Wait<Form>(f => f.GetType().Name == "MessageBoxForm");
+            Form box = Wait<Form>(f => f.GetType().Name == "MessageBoxForm", timeoutMs);
             string text = Get(box, () => UiDriver.Texts(box));
             Post(box, () => box.Controls.OfType<Button>().First(b => b.Text == result.ToString()).PerformClick());
             return text;
@@ -262,6 +310,10 @@ namespace ExternalAccountancy.Tests
 
         public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
+        /// <summary>An item of the context menu of the grid.</summary>
+        public static ToolStripItem Menu(Control parent, string name) =>
+            parent.Controls.Find("dgList", true).OfType<GridControl>().Single().ContextMenuStrip.Items.Find(name, true).Single();
+
         /// <summary>Enter on a cell of the grid: what the cell's button does.</summary>
         public static void Cell(Control parent, int row, string column)
         {
@@ -289,6 +341,12 @@ namespace ExternalAccountancy.Tests
         /// <summary>A key pressed on a control, as its key handlers see it.</summary>
         public static void Key(Control c, Keys key) =>
             typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(key) });
+
+        private static bool Try(Func<bool> condition)
+        {
+            try { return condition(); }
+            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException || ex is NullReferenceException) { return false; }
+        }
 
         public static Form[] Forms()
         {
