@@ -167,6 +167,71 @@ namespace ExternalAccountancy.Tests
                 $"SELECT (SELECT STATUS_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = {id}) FROM RDB$DATABASE").Rows[0][0]).ToArray());
         }
 
+        [Fact]
+        public void LockedDocument_RejectedInvoice_AndLinkingToAnInvoiceInKSeF()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "eac-link-" + doc);
+            Directory.CreateDirectory(dir);
+            string badName = Path.Combine(dir, "faktura.xml"), ksefFile = Path.Combine(dir, "9876543210-20261201-ABCDEF012345-0A.xml");
+            File.Copy(Data("ksef/fa3-invoice-1.xml"), badName);
+            File.Copy(Data("ksef/fa3-invoice-1.xml"), ksefFile);
+            var other = new DaoLock();
+            other.Open("company|DEMO");
+            var lockTransaction = other.BeginLockTransaction();
+            other.SetLock(lockTransaction, "GM_FS", doc);
+            Ui.Run(ui =>
+            {
+                MainForm main = ui.Start();
+                ExportKSeFSessionsCtrl sessions = ui.Screen<ExportKSeFSessionsCtrl>(main, "tpExportKSeFSessions");
+                ui.Post(sessions, () => Ui.Find<Button>(sessions, "btnImport").PerformClick());
+                Pick(ui, 0, 1);
+                Assert.Contains($"zablokowane do edycji przez inną transakcje:\r\n\r\n- FS/E/{doc}/0 (FS)", ui.Answer(DialogResult.OK));
+                ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
+                lockTransaction.Rollback();
+                other.Close();
+
+                ui.Post(sessions, () => Ui.Menu(sessions, "miCreateSession").PerformClick());
+                KSeFExportSessionForm session = ui.Wait<KSeFExportSessionForm>();
+                ui.Post(session, () => Ui.Find<Button>(session, "btnAddInvoice").PerformClick());
+                Pick(ui, 0, 1);
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAll").Text == "Wszystkie: 2" && Ui.Forms().Length == 2);
+                // The service receives the second one broken.
+                Sql($"UPDATE EAC_KSEF_SESJE_FAKT SET XML = '<Faktura' WHERE TYP = 'FS' AND ID_DOK = {doc + 1}");
+                ui.Post(session, () => Ui.Find<Button>(session, "btnCheckStatus").PerformClick());
+                Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes, 60000));
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAllErrors").Text == "Błędne: 1" && Ui.Forms().Length == 2);
+                Assert.Equal("Przetworzone: 1; Pobrano UPO: 1", Texts(ui, session, "lbSucessfully", "lbHasUpo"));
+                ui.Post(session, () => Ui.Cell(session, 1, "JEST_BLAD"));
+                ErrorStactraceForm error = ui.Wait<ErrorStactraceForm>();
+                Assert.Contains("Błąd weryfikacji semantyki dokumentu faktury", ui.Get(error, () => UiDriver.Texts(error)));
+                ui.Post(error, () => error.Close());
+
+                Link(ui, session, 0);
+                Assert.Contains("jest już zarejestrowana lub w trakcie rejestracji w KSeF", ui.Answer(DialogResult.OK));
+                Link(ui, session, 1);
+                ui.FileDialog(badName);
+                Assert.Contains("Nazwa pliku faktury nie jest prawidłowym numerem KSeF", ui.Answer(DialogResult.OK));
+                Link(ui, session, 1);
+                ui.FileDialog(ksefFile);
+                Assert.Contains("Numer faktury z pliku i wskazany na formularzu różnią sie", ui.Answer(DialogResult.Yes));
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbSucessfully").Text == "Przetworzone: 2");
+            });
+
+            DataRow linked = Query($"SELECT NR_KSEF, STATUS, STATUS_KSEF, XML FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = {doc + 1}").Rows[0];
+            Assert.Equal(("9876543210-20261201-ABCDEF012345-0A", 200, 200), ((string)linked["NR_KSEF"], Convert.ToInt32(linked["STATUS"]), Convert.ToInt32(linked["STATUS_KSEF"])));
+            Assert.Equal(File.ReadAllBytes(ksefFile), (byte[])linked["XML"]);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// "Powiąż z fakturą zarejestrowaną w KSeF" on the given row of the session's invoices.
+        /// </summary>
+        private static void Link(Ui ui, KSeFExportSessionForm session, int row) => ui.Post(session, () =>
+        {
+            Ui.Grid(session).CurrentCell = Ui.Grid(session)["NUMER", row];
+            Ui.Menu(session, "miAssignToInvoiceFromKSeF").PerformClick();
+        });
+
         /// <summary>
         /// In the invoices picker: this test's invoices (searched by number), the given ones
         /// selected, then Enter.
@@ -223,7 +288,8 @@ namespace ExternalAccountancy.Tests
     {
         /// <summary>
         /// Runs the program and the script. The program's dialogs are left to the finalizer, which
-        /// on Mono can't dispose a form whose thread has ended: the forms seen are kept from it.
+        /// on Mono can't dispose a form whose thread has ended: the forms seen and the forms they
+        /// own are kept from it.
         /// </summary>
         public static void Run(Action<Ui> script)
         {
@@ -240,13 +306,17 @@ namespace ExternalAccountancy.Tests
             finally
             {
                 foreach (Form f in Forms().AsEnumerable().Reverse())
+                {
                     f.BeginInvoke((Action)(() => f.Close()));
+                    for (int i = 0; i < 50 && Forms().Contains(f); i++)
+                        Thread.Sleep(100);
+                }
                 if (!program.Join(30000))
                     program.Abort();
                 watcher.Dispose();
                 lock (seen)
-                    foreach (Form f in seen)
-                        GC.SuppressFinalize(f);
+                    for (var forms = seen.ToList(); forms.Count > 0; forms = forms.SelectMany(f => f.OwnedForms).ToList())
+                        forms.ForEach(GC.SuppressFinalize);
             }
             if (error != null)
                 throw new Exception("The program failed", error);
