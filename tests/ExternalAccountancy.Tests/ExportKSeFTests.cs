@@ -13,6 +13,10 @@ using ExternalAccountancy.Dao.Common;
 using ExternalAccountancy.Forms;
 using Xunit;
 
+// The program keeps its KSeF sign-in in static state (KSeFTool.AccessToken), which tests of other
+// classes set too: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ExternalAccountancy.Tests
 {
     /// <summary>
@@ -233,12 +237,12 @@ namespace ExternalAccountancy.Tests
         });
 
         /// <summary>
-        /// In the invoices picker: this test's invoices (searched by number), the given ones
-        /// selected, then Enter.
+        /// In the invoices picker, once it has listed the invoices to send: this test's invoices
+        /// (searched by number), the given ones selected, then Enter.
         /// </summary>
         private void Pick(Ui ui, params int[] rows)
         {
-            KSeFInvoicesToExportForm picker = ui.Wait<KSeFInvoicesToExportForm>();
+            KSeFInvoicesToExportForm picker = ui.Wait<KSeFInvoicesToExportForm>(f => Ui.Grid(f).Rows.Count > 0);
             ui.Post(picker, () =>
             {
                 FilterListCtrl filter = picker.Controls.Find("filterListCtrl1", true).OfType<FilterListCtrl>().Single();
@@ -295,7 +299,15 @@ namespace ExternalAccountancy.Tests
         {
             Exception error = null;
             var seen = new HashSet<Form>();
-            var program = new Thread(() => { try { Program.Main(); } catch (Exception ex) { error = ex; } });
+            var program = new Thread(() =>
+            {
+                // Mono posts every WinForms await continuation to one control made on the first UI
+                // thread of the process; each run of the program has a thread of its own.
+                var invoker = new Control();
+                invoker.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, invoker);
+                try { Program.Main(); } catch (Exception ex) { error = ex; }
+            });
             program.SetApartmentState(ApartmentState.STA);
             program.Start();
             var watcher = new System.Threading.Timer(_ => { lock (seen) seen.UnionWith(Forms()); }, null, 0, 50);
@@ -307,7 +319,7 @@ namespace ExternalAccountancy.Tests
             {
                 foreach (Form f in Forms().AsEnumerable().Reverse())
                 {
-                    f.BeginInvoke((Action)(() => f.Close()));
+                    Try(() => f.BeginInvoke((Action)(() => f.Close())) != null);
                     for (int i = 0; i < 50 && Forms().Contains(f); i++)
                         Thread.Sleep(100);
                 }
