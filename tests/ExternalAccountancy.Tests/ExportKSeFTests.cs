@@ -118,7 +118,6 @@ namespace ExternalAccountancy.Tests
             var invoice = (Dao.FA3.Faktura)new System.Xml.Serialization.XmlSerializer(typeof(Dao.FA3.Faktura)).Deserialize(new StringReader(File.ReadAllText(xml)));
             Assert.Equal(("9876543210", "1111111111", $"FS/E/{doc}/0", 100m, 23m, 123m, "GTU_06"), (invoice.Podmiot1.DaneIdentyfikacyjne.NIP, invoice.Podmiot2.DaneIdentyfikacyjne.NIP,
                 invoice.Fa.P_2.Value, invoice.Fa.P_13_1.Value, invoice.Fa.P_14_1.Value, invoice.Fa.P_15.Value, invoice.Fa.FaWiersz[0].GTU.ToString()));
-            File.Copy(xml, "/tmp/kx-fa.xml", true);
             File.Delete(upo);
             File.Delete(xml);
         }
@@ -154,17 +153,17 @@ namespace ExternalAccountancy.Tests
 
                 ui.Post(sessions, () => Ui.Menu(sessions, "miCreateSession").PerformClick());
                 KSeFExportSessionForm empty = ui.Wait<KSeFExportSessionForm>();
-                ui.Post(empty, () => Ui.Find<Button>(empty, "btnClose").PerformClick());
-                ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
                 int emptyId = Convert.ToInt32(Query("SELECT MAX(ID) FROM EAC_KSEF_SESJE").Rows[0][0]);
+                ui.Post(empty, () => Ui.Find<Button>(empty, "btnClose").PerformClick());
+                Func<DataGridViewRow> emptyRow = () => Ui.Grid(sessions).Rows.Cast<DataGridViewRow>().SingleOrDefault(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) == emptyId);
+                ui.Wait<MainForm>(f => emptyRow() != null);
                 ui.Post(sessions, () =>
                 {
-                    DataGridView grid = Ui.Grid(sessions);
-                    grid.CurrentCell = grid["NUMER_REF", grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) == emptyId).Index];
+                    Ui.Grid(sessions).CurrentCell = emptyRow().Cells["NUMER_REF"];
                     Ui.Menu(sessions, "miDelete").PerformClick();
                 });
                 Assert.Contains("Czy na pewno usunąć wybraną sesję?", ui.Answer(DialogResult.Yes));
-                ui.Wait<MainForm>(f => Ui.Grid(sessions).Rows.Cast<DataGridViewRow>().All(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) != emptyId));
+                ui.Wait<MainForm>(f => emptyRow() == null);
             });
 
             Assert.Equal(new object[] { 200, 200, DBNull.Value }, Enumerable.Range(doc, 3).Select(id => Query(
@@ -372,9 +371,9 @@ namespace ExternalAccountancy.Tests
             LoginForm login = Wait<LoginForm>();
             Post(login, () =>
             {
-                UiDriver.Find<TextBox>(login, "txtLogin").Text = "admin";
-                UiDriver.Find<TextBox>(login, "txtPassword").Text = "admin";
-                UiDriver.Find<Button>(login, "btnOK").PerformClick();
+                Find<TextBox>(login, "txtLogin").Text = "admin";
+                Find<TextBox>(login, "txtPassword").Text = "admin";
+                Find<Button>(login, "btnOK").PerformClick();
             });
             return Wait<MainForm>();
         }
@@ -384,7 +383,7 @@ namespace ExternalAccountancy.Tests
         {
             return Get(main, () =>
             {
-                TabControl tabs = UiDriver.Find<TabControl>(main, "tabScreens");
+                TabControl tabs = Find<TabControl>(main, "tabScreens");
                 tabs.SelectedTab = tabs.TabPages[page];
                 return tabs.SelectedTab.Controls.OfType<T>().Single();
             });

@@ -78,6 +78,7 @@ namespace ExternalAccountancy.Forms
                 lbMessage.Text = "Pobieranie statusów faktur...";
                 List<SessionInvoice> invoices = await ksef.GetSessionInvoicesStatus(sessionRef, token, status.InvoiceCount, status.FailedInvoiceCount, status.SuccessfulInvoiceCount);
 
+                using var web = new WebClient();
                 dao.Open("company|" + Connection.CompanyName);
                 tran = dao.BeginWritableTransaction();
                 dao.UpdateSessionStatus(tran, sessionId, status.Status.Code);
@@ -89,7 +90,7 @@ namespace ExternalAccountancy.Forms
                     if (invoice == null)
                         continue;
                     bool accepted = invoice.Status.Code == 200;
-                    byte[] upo = string.IsNullOrEmpty(invoice.UpoDownloadUrl) ? null : new WebClient().DownloadData(invoice.UpoDownloadUrl);
+                    byte[] upo = string.IsNullOrEmpty(invoice.UpoDownloadUrl) ? null : web.DownloadData(invoice.UpoDownloadUrl);
                     string error = accepted ? null : string.Join("\r\n", new[] { invoice.Status.Description }.Concat(invoice.Status.Details ?? new List<string>()));
                     dao.UpdateSessionInvoice(tran, id, Convert.ToString(row["TYP"]), Convert.ToInt32(row["ID_DOK"]), invoice.KsefNumber, accepted ? DateTime.Now : null, null,
                         upo, invoice.Status.Description, accepted ? (int)InvoiceSessionStatusKSeF.OK_INVOICE_SENT : invoice.Status.Code, invoice.Status.Code, error);
