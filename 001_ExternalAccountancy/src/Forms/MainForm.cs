@@ -24,8 +24,8 @@ namespace ExternalAccountancy.Forms
             StartPosition = FormStartPosition.CenterScreen;
             AddScreen("tpImportAccountDocuments", "Historia importów", new ImportAccountDocumentsCtrl());
             AddScreen("tpImportKSeFInvoices", "Faktury z KSeF", new ImportKSeFInvoicesCtrl());
-            AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", null);
-            AddScreen("tpExportKSeFSessions", "Sesje KSeF", null);
+            AddScreen("tpExportKSeFInvoices", "Eksport faktur do KSeF", new ExportKSeFInvoicesCtrl());
+            AddScreen("tpExportKSeFSessions", "Sesje KSeF", new ExportKSeFSessionsCtrl());
             Controls.Add(tabScreens);
         }
 
@@ -33,8 +33,6 @@ namespace ExternalAccountancy.Forms
         {
             TabPage page = new TabPage(caption) { Name = name };
             tabScreens.TabPages.Add(page);
-            if (screen == null)
-                return;
             screen.Dock = DockStyle.Fill;
             page.Controls.Add(screen);
             screens.Add(screen);
