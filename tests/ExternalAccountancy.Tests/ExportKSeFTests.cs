@@ -13,10 +13,6 @@ using ExternalAccountancy.Dao.Common;
 using ExternalAccountancy.Forms;
 using Xunit;
 
-// The program keeps its KSeF sign-in in static state (KSeFTool.AccessToken), which tests of other
-// classes set too: they run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ExternalAccountancy.Tests
 {
     /// <summary>
