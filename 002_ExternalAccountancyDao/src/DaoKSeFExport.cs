@@ -128,8 +128,8 @@ public class DaoKSeFExport : Connection
     }
 
     /// <summary>
-    /// Sessions with their invoice counts; hideRealized leaves out sessions whose every invoice has
-    /// a KSeF number.
+    /// Sessions with their invoice counts and PROCENT_REALIZACJI, the share registered (0 to 1, shown
+    /// as a percentage); hideRealized leaves out sessions whose every invoice has a KSeF number.
     /// </summary>
     public DataTable GetSessions(FbTransaction? trans, string field, string keyword, string from, string to, bool hideRealized)
     {
@@ -150,7 +150,7 @@ public class DaoKSeFExport : Connection
                     SUM(CASE WHEN F.ID_FAKTURY IS NOT NULL AND COALESCE(F.STATUS_KSEF, 1) = 1 THEN 1 ELSE 0 END) ILOSC_NIEWYSLANYCH,
                     SUM(CASE WHEN F.NR_KSEF IS NULL AND F.STATUS_KSEF BETWEEN 100 AND 199 THEN 1 ELSE 0 END) ILOSC_PRZETWARZANYCH,
                     SUM(CASE WHEN F.BLAD IS NOT NULL OR F.STATUS_KSEF > 200 THEN 1 ELSE 0 END) ILOSC_BLEDNYCH,
-                    CASE WHEN COUNT(F.ID_FAKTURY) = 0 THEN 0 ELSE 100 * COUNT(F.NR_KSEF) / COUNT(F.ID_FAKTURY) END PROCENT_REALIZACJI
+                    CASE WHEN COUNT(F.ID_FAKTURY) = 0 THEN 0 ELSE CAST(COUNT(F.NR_KSEF) AS DOUBLE PRECISION) / COUNT(F.ID_FAKTURY) END PROCENT_REALIZACJI
                 FROM EAC_KSEF_SESJE S LEFT JOIN EAC_KSEF_SESJE_FAKT F ON F.ID_SESJI = S.ID
                 WHERE 1=1" + where + @"
                 GROUP BY S.ID, S.TYP_SESJI, S.NUMER_REF, S.STATUS, S.DATA_UTWORZENIA, S.UTWORZYL, S.KOMENTARZ" +

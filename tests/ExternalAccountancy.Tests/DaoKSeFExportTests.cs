@@ -61,7 +61,7 @@ public class DaoKSeFExportTests : IDisposable
         dao.Close();
 
         DataRow row = dao.GetSessions(null, "INVOICE_DOC_NO", $"FS/T/{doc}/B", "", "", false).Rows.Cast<DataRow>().Single();
-        Assert.Equal(new object[] { 2, 1, 1, 50 }, new[] { "ILOSC_WSZYSTKICH", "ILOSC_ZAREJESTROWANYCH", "ILOSC_BLEDNYCH", "PROCENT_REALIZACJI" }.Select(c => (object)Convert.ToInt32(row[c])));
+        Assert.Equal(new object[] { 2m, 1m, 1m, 0.5m }, new[] { "ILOSC_WSZYSTKICH", "ILOSC_ZAREJESTROWANYCH", "ILOSC_BLEDNYCH", "PROCENT_REALIZACJI" }.Select(c => (object)Convert.ToDecimal(row[c])));
         Assert.Equal("Błąd schematu", dao.GetSessionInvoiceError(null, $"FS_{doc + 1}"));
         dao.DeleteSessionInvoice(null, $"FS_{doc + 1}");
         Assert.Equal(ksefNo, dao.GetSessionInvoices(null, session).Rows.Cast<DataRow>().Single()["NUMER_KSEF"]);

@@ -35,8 +35,8 @@ namespace ExternalAccountancy.Controls
         /// </summary>
         public string Field
         {
-            get { return cmbField.SelectedItem is ObjectItem item ? item.StringId : field; }
-            set { field = value; }
+            get { return cmbField.SelectedItem is ObjectItem item ? item.StringId : this.field; }
+            set { this.field = value; }
         }
 
         /// <summary>
