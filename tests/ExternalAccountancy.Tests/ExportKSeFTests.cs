@@ -26,6 +26,8 @@ namespace ExternalAccountancy.Tests
     {
         private readonly int doc = new Random().Next(1000000, 2000000000);
         private readonly int lastSession;
+        /// <summary>Settings the test changed, with their values before.</summary>
+        private readonly Dictionary<string, string> settings = new();
 
         public ExportKSeFTests()
         {
@@ -53,6 +55,8 @@ namespace ExternalAccountancy.Tests
         public void Dispose()
         {
             string docs = $"TYP = 'FS' AND ID_DOK BETWEEN {doc} AND {doc + 2}";
+            Sql($"DELETE FROM EAC_KSEF_FAKT_DANE WHERE ID IN (SELECT N.ID FROM EAC_KSEF_FAKT_NAG N JOIN EAC_KSEF_SESJE_FAKT F ON F.NR_KSEF = N.KSEFNUMBER WHERE {docs})");
+            Sql($"DELETE FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER IN (SELECT NR_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE {docs})");
             Sql($"DELETE FROM EAC_KSEF_SESJE WHERE ID IN (SELECT ID_SESJI FROM EAC_KSEF_SESJE_FAKT WHERE {docs})");
             Sql($"DELETE FROM EAC_KSEF_SESJE_FAKT WHERE {docs}");
             Sql($"DELETE FROM EAC_KSEF_SESJE S WHERE S.ID > {lastSession} AND NOT EXISTS (SELECT 1 FROM EAC_KSEF_SESJE_FAKT F WHERE F.ID_SESJI = S.ID)");
@@ -63,12 +67,14 @@ namespace ExternalAccountancy.Tests
             Sql($"DELETE FROM GM_TOWARY WHERE ID = {doc}");
             Sql($"DELETE FROM GM_MIARY WHERE ID = {doc}");
             Sql("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1");
+            foreach (var setting in settings)
+                new DaoGlobalSettings().InsertOrUpdateSettingItem(setting.Key, setting.Value);
         }
 
         [Fact]
-        public void CreateSessionAndSend_ThenFetchStatuses_ThenOpenIt()
+        public void CreateSessionAndSend_ThenFetchStatuses_ThenOpenIt_ThenDownloadThemAsTheSeller()
         {
-            string upo = Path.GetTempFileName(), xml = Path.GetTempFileName();
+            string upo = Path.GetTempFileName(), xml = Path.GetTempFileName(), sent = DateTime.UtcNow.ToString("O");
             File.Delete(upo);
             File.Delete(xml);
             Ui.Run(ui =>
@@ -102,12 +108,26 @@ namespace ExternalAccountancy.Tests
                 Assert.Contains("Komentarz został zapisany.", ui.Answer(DialogResult.OK));
                 ui.Post(session, () => Ui.Find<Button>(session, "btnClose").PerformClick());
                 ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
+
+                // The two sent, downloaded on "Faktury z KSeF" as the company's sales.
+                Setting("ACC_KSEF_SUBJECT_TYPE_1", "True");
+                Setting("ACC_KSEF_SUBJECT_TYPE_2", "False");
+                Setting("ACC_KSEF_FROM_DATE", sent);
+                Setting("ACC_KSEF_FROM_DATE_OFFSET", "0");
+                ImportKSeFInvoicesCtrl downloads = ui.Screen<ImportKSeFInvoicesCtrl>(main, "tpImportKSeFInvoices");
+                object list = null;
+                ui.Wait<MainForm>(f => (list = Ui.Grid(downloads).DataSource) != null);
+                ui.Post(downloads, () => Ui.Find<Button>(downloads, "btnImport").PerformClick());
+                Assert.Contains("zapisano poprawnych 2,", ui.Answer(DialogResult.OK, 60000));
+                // The list reloaded: the click has ended, and the program may be closed (closed inside it, it ran on).
+                ui.Wait<MainForm>(f => Ui.Grid(downloads).DataSource != list);
             });
 
-            DataRow[] invoices = Query($"SELECT F.*, S.STATUS SESJA, S.KOMENTARZ, K.NR_KSEF GM_NR_KSEF FROM EAC_KSEF_SESJE_FAKT F JOIN EAC_KSEF_SESJE S ON S.ID = F.ID_SESJI " +
-                $"LEFT JOIN GM_KSEF K ON K.ID_FS = F.ID_DOK WHERE F.TYP = 'FS' AND F.ID_DOK BETWEEN {doc} AND {doc + 2} ORDER BY F.ID_DOK").Rows.Cast<DataRow>().ToArray();
+            DataRow[] invoices = Query($"SELECT F.*, S.STATUS SESJA, S.KOMENTARZ, K.NR_KSEF GM_NR_KSEF, N.SELLER_NIP, D.DANE FROM EAC_KSEF_SESJE_FAKT F JOIN EAC_KSEF_SESJE S ON S.ID = F.ID_SESJI " +
+                $"LEFT JOIN GM_KSEF K ON K.ID_FS = F.ID_DOK LEFT JOIN EAC_KSEF_FAKT_NAG N ON N.KSEFNUMBER = F.NR_KSEF LEFT JOIN EAC_KSEF_FAKT_DANE D ON D.ID = N.ID WHERE F.TYP = 'FS' AND F.ID_DOK BETWEEN {doc} AND {doc + 2} ORDER BY F.ID_DOK").Rows.Cast<DataRow>().ToArray();
             Assert.Equal(new[] { doc, doc + 1 }, invoices.Select(r => Convert.ToInt32(r["ID_DOK"])));
             Assert.All(invoices, r => Assert.Equal((200, 200, "Wysyłka testowa", r["NR_KSEF"]), (Convert.ToInt32(r["STATUS_KSEF"]), Convert.ToInt32(r["SESJA"]), r["KOMENTARZ"], r["GM_NR_KSEF"])));
+            Assert.All(invoices, r => Assert.Equal(new object[] { "9876543210", r["XML"] }, new[] { r["SELLER_NIP"], r["DANE"] }));
             Assert.Contains(Convert.ToString(invoices[0]["NR_KSEF"]), File.ReadAllText(upo));
             string hash = DaoKSeFExport.ComputeSha256Hash(File.ReadAllText(xml)).Replace('+', '-').Replace('/', '_').TrimEnd('=');
             Assert.Equal($"/var/tmp/eac-ksef/qr/invoice/9876543210/{DateTime.Today:dd-MM-yyyy}/{hash}", invoices[0]["LINK_DO_DOKUMENTU"]);
@@ -220,6 +240,13 @@ namespace ExternalAccountancy.Tests
             Assert.Equal(("9876543210-20261201-ABCDEF012345-0A", 200, 200), ((string)linked["NR_KSEF"], Convert.ToInt32(linked["STATUS"]), Convert.ToInt32(linked["STATUS_KSEF"])));
             Assert.Equal(File.ReadAllBytes(ksefFile), (byte[])linked["XML"]);
             Directory.Delete(dir, true);
+        }
+
+        private void Setting(string name, string value)
+        {
+            var global = new DaoGlobalSettings();
+            settings[name] = global.GetSettingItemDb(null, name) ?? "";
+            global.InsertOrUpdateSettingItem(name, value);
         }
 
         /// <summary>
