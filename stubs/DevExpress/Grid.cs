@@ -142,12 +142,19 @@ namespace DevExpress.XtraGrid
 
     /// <summary>
     /// A DataGridView whose key handlers see every key (Enter too) first; a key they mark handled
-    /// does nothing more, such as moving to the next row.
+    /// does nothing more, such as moving to the next row. A click takes the keyboard focus, as the
+    /// real grid's does: Mono's DataGridView leaves it where it was (after a dialog closes, on no
+    /// window at all), so the keys pressed next would never reach the grid.
     /// </summary>
     internal class HandlerFirstGrid : DataGridView
     {
         internal Action<KeyEventArgs> KeyHandlers;
         protected override bool IsInputKey(Keys keyData) => (keyData & Keys.KeyCode) == Keys.Enter || base.IsInputKey(keyData);
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            Focus();
+            base.OnMouseDown(e);
+        }
         protected override void OnKeyDown(KeyEventArgs e)
         {
             KeyHandlers?.Invoke(e);

@@ -239,6 +239,7 @@ namespace KSeF.Client.Clients
                     new XElement(Upo + "SkrotDokumentu", result.InvoiceHash))).Save(upoFile);
 
             result.KsefNumber = ksefNumber;
+            result.AcquisitionDate = now;
             result.UpoDownloadUrl = new Uri(upoFile).AbsoluteUri;
             result.Status = new StatusInfo { Code = 200, Description = "Sukces" };
             return result;

@@ -267,6 +267,7 @@ namespace KSeF.Client.Core.Models.Sessions
         public string KsefNumber { get; set; }
         public string InvoiceHash { get; set; }
         public string UpoDownloadUrl { get; set; }
+        public DateTimeOffset? AcquisitionDate { get; set; }
         public StatusInfo Status { get; set; }
     }
 

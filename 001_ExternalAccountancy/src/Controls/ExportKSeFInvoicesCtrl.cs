@@ -257,9 +257,6 @@ namespace ExternalAccountancy.Controls
 
         private void ExportKSeFInvoicesCtrl_OnClose(object sender, FormClosingEventArgs args)
         {
-            // A screen never shown (its tab never opened) has no state of its own to store.
-            if (cmbStorages.SelectedItem == null)
-                return;
             XtraGridConfig.Store(dgList, context + Parent.Name + ".ExportKSeFInvoicesCtrl.dgList");
 
             LogUser.UserSettings.SetControlState(context + Parent.Name + ".ExportKSeFInvoicesCtrl.FilterGrid.Field", filterListCtrl1.Field);

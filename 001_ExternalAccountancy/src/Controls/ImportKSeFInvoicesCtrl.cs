@@ -729,27 +729,28 @@ namespace ExternalAccountancy.Controls
 
                         string buyerName = faktura.Podmiot2.DaneIdentyfikacyjne.Nazwa.Value;
 
-                        // Net is the sum of whichever P_13 fields (net per rate) are present, and
-                        // VAT is gross minus that sum. Example: P_15 = 123.00 and only P_13_1 =
-                        // 100.00 give VAT 23.00. With P_15 absent, gross is 0 and VAT comes out as
-                        // minus the net.
-                        decimal netAmount = 0;
-                        if (faktura.Fa.P_13_1 != null) netAmount += faktura.Fa.P_13_1.Value;
-                        if (faktura.Fa.P_13_2 != null) netAmount += faktura.Fa.P_13_2.Value;
-                        if (faktura.Fa.P_13_3 != null) netAmount += faktura.Fa.P_13_3.Value;
-                        if (faktura.Fa.P_13_4 != null) netAmount += faktura.Fa.P_13_4.Value;
-                        if (faktura.Fa.P_13_5 != null) netAmount += faktura.Fa.P_13_5.Value;
-                        if (faktura.Fa.P_13_6_1 != null) netAmount += faktura.Fa.P_13_6_1.Value;
-                        if (faktura.Fa.P_13_6_2 != null) netAmount += faktura.Fa.P_13_6_2.Value;
-                        if (faktura.Fa.P_13_6_3 != null) netAmount += faktura.Fa.P_13_6_3.Value;
-                        if (faktura.Fa.P_13_7 != null) netAmount += faktura.Fa.P_13_7.Value;
-                        if (faktura.Fa.P_13_8 != null) netAmount += faktura.Fa.P_13_8.Value;
-                        if (faktura.Fa.P_13_9 != null) netAmount += faktura.Fa.P_13_9.Value;
-                        if (faktura.Fa.P_13_10 != null) netAmount += faktura.Fa.P_13_10.Value;
-                        if (faktura.Fa.P_13_11 != null) netAmount += faktura.Fa.P_13_11.Value;
+                        // The P_13 fields are the net amounts per rate: their sum, kept in vatAmount,
+                        // is stored as net, and gross minus that sum, kept in netAmount, is stored as
+                        // VAT (the call below passes vatAmount as net and netAmount as VAT). Example:
+                        // P_15 = 123.00 and only P_13_1 = 100.00 store net 100.00 and VAT 23.00. With
+                        // P_15 absent, gross is 0 and VAT comes out as minus the net.
+                        decimal vatAmount = 0;
+                        if (faktura.Fa.P_13_1 != null) vatAmount += faktura.Fa.P_13_1.Value;
+                        if (faktura.Fa.P_13_2 != null) vatAmount += faktura.Fa.P_13_2.Value;
+                        if (faktura.Fa.P_13_3 != null) vatAmount += faktura.Fa.P_13_3.Value;
+                        if (faktura.Fa.P_13_4 != null) vatAmount += faktura.Fa.P_13_4.Value;
+                        if (faktura.Fa.P_13_5 != null) vatAmount += faktura.Fa.P_13_5.Value;
+                        if (faktura.Fa.P_13_6_1 != null) vatAmount += faktura.Fa.P_13_6_1.Value;
+                        if (faktura.Fa.P_13_6_2 != null) vatAmount += faktura.Fa.P_13_6_2.Value;
+                        if (faktura.Fa.P_13_6_3 != null) vatAmount += faktura.Fa.P_13_6_3.Value;
+                        if (faktura.Fa.P_13_7 != null) vatAmount += faktura.Fa.P_13_7.Value;
+                        if (faktura.Fa.P_13_8 != null) vatAmount += faktura.Fa.P_13_8.Value;
+                        if (faktura.Fa.P_13_9 != null) vatAmount += faktura.Fa.P_13_9.Value;
+                        if (faktura.Fa.P_13_10 != null) vatAmount += faktura.Fa.P_13_10.Value;
+                        if (faktura.Fa.P_13_11 != null) vatAmount += faktura.Fa.P_13_11.Value;
 
                         decimal grossAmount = faktura.Fa.P_15 != null ? faktura.Fa.P_15.Value : 0;
-                        decimal vatAmount = grossAmount - netAmount;
+                        decimal netAmount = grossAmount - vatAmount;
                         string currency = faktura.Fa.KodWaluty.ToString();
                         string? invoicingMode = "None";
                         // Enum name with only the first letter kept upper-case, e.g. KOR becomes
@@ -773,8 +774,8 @@ namespace ExternalAccountancy.Controls
                         int invoiceId = dao.InsertInvoiceHeader(tra, fileDate, issueDate,
                                 invoicingDate, acquisitionDate, ksefNumber,
                                 invoiceNumber, sellerNip, sellerName, buyerIdentifierType,
-                                buyerIdentifierValue, buyerName, netAmount, grossAmount,
-                                vatAmount, currency, invoicingMode, invoiceType,
+                                buyerIdentifierValue, buyerName, vatAmount, grossAmount,
+                                netAmount, currency, invoicingMode, invoiceType,
                                 formCodeSystemCode, formCodeSchemaVersion, formCodeValue,
                                 isSelfInvoicing, hasAttachment, invoiceHash, internalStatus, internalStatusDate, LogUser.Name, internalError);
 

@@ -92,7 +92,7 @@ namespace ExternalAccountancy.Forms
                     bool accepted = invoice.Status.Code == 200;
                     byte[] upo = string.IsNullOrEmpty(invoice.UpoDownloadUrl) ? null : web.DownloadData(invoice.UpoDownloadUrl);
                     string error = accepted ? null : string.Join("\r\n", new[] { invoice.Status.Description }.Concat(invoice.Status.Details ?? new List<string>()));
-                    dao.UpdateSessionInvoice(tran, id, Convert.ToString(row["TYP"]), Convert.ToInt32(row["ID_DOK"]), invoice.KsefNumber, accepted ? DateTime.Now : null, null,
+                    dao.UpdateSessionInvoice(tran, id, Convert.ToString(row["TYP"]), Convert.ToInt32(row["ID_DOK"]), invoice.KsefNumber, accepted ? invoice.AcquisitionDate?.LocalDateTime : null, null,
                         upo, invoice.Status.Description, accepted ? (int)InvoiceSessionStatusKSeF.OK_INVOICE_SENT : invoice.Status.Code, invoice.Status.Code, error);
                 }
                 tran.Commit();

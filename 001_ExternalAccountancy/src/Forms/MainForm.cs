@@ -9,8 +9,8 @@ namespace ExternalAccountancy.Forms
 {
     /// <summary>
     /// The main window: each screen docked in its own named tab page (the screens key their saved
-    /// state on Parent.Name). Closing it closes each screen, which stores its state, and saves the
-    /// user's settings.
+    /// state on Parent.Name). Closing it closes each screen that was shown, which stores its state
+    /// (a screen never shown keeps the state saved before), and saves the user's settings.
     /// </summary>
     public class MainForm : Form
     {
@@ -35,7 +35,7 @@ namespace ExternalAccountancy.Forms
             tabScreens.TabPages.Add(page);
             screen.Dock = DockStyle.Fill;
             page.Controls.Add(screen);
-            screens.Add(screen);
+            screen.OnShown += (sender, args) => screens.Add(screen);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
