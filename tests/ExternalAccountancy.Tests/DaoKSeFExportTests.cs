@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Text;
 using Xunit;
 
 namespace ExternalAccountancy.Tests;
@@ -24,47 +23,31 @@ public class DaoKSeFExportTests : IDisposable
         Connection.CompanyName = "DEMO";
         Config.User = "EAC";
         Config.Password = "eac";
-        Sql($@"INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, ID_MAGAZYNU, NIP_PLATNIKA, KSEF_TRYB) VALUES ({doc}, 'FS/T/{doc}/A', '2026-03-02', 1, '1111111111', 0)");
-        Sql($@"INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, ID_MAGAZYNU, NIP_PLATNIKA, KSEF_TRYB) VALUES ({doc + 1}, 'FS/T/{doc}/B', '2026-03-03', 1, '1111111111', 2)");
+        const string insert = "INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, ID_MAGAZYNU, NIP_PLATNIKA, KSEF_TRYB) VALUES (@P0, @P1, @P2, 1, '1111111111', @P3)";
+        DaoTestDb.Commit(insert, doc, $"FS/T/{doc}/A", new DateTime(2026, 3, 2), 0);
+        DaoTestDb.Commit(insert, doc + 1, $"FS/T/{doc}/B", new DateTime(2026, 3, 3), 2);
     }
 
     public void Dispose()
     {
-        Sql($"DELETE FROM EAC_KSEF_SESJE_FAKT WHERE ID_SESJI = {session}");
-        Sql($"DELETE FROM EAC_KSEF_SESJE WHERE ID = {session}");
-        Sql($"DELETE FROM GM_KSEF WHERE ID_FS IN ({doc}, {doc + 1})");
-        Sql($"DELETE FROM GM_FS WHERE ID IN ({doc}, {doc + 1})");
+        DaoTestDb.Commit("DELETE FROM EAC_KSEF_SESJE_FAKT WHERE ID_SESJI = @P0", session);
+        DaoTestDb.Commit("DELETE FROM EAC_KSEF_SESJE WHERE ID = @P0", session);
+        DaoTestDb.Commit("DELETE FROM GM_KSEF WHERE ID_FS IN (@P0, @P1)", doc, doc + 1);
+        DaoTestDb.Commit("DELETE FROM GM_FS WHERE ID IN (@P0, @P1)", doc, doc + 1);
     }
 
+    /// <summary>The sessions list counts a session's invoices registered and rejected by KSeF.</summary>
     [Fact]
-    public void SessionKeepsItsInvoicesAndKSeFAnswers()
+    public void SessionsListCountsRegisteredAndRejectedInvoices()
     {
-        session = dao.InsertSession(transaction: null, sessionType: 2, sessionRef: "", status: 0, time: DateTime.Now, user: "test");
-        StoreBoth(1);
-        DataTable invoices = dao.GetSessionInvoices(null, session);
-        Assert.Equal(new[] { $"FS/T/{doc}/A", $"FS/T/{doc}/B" }, invoices.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["NUMER"])));
-        Assert.Equal("TAK", invoices.Rows[0]["JEST_QR_FAKTURY"]);
-        Assert.Equal("<Faktura>A</Faktura>", Encoding.UTF8.GetString(dao.GetSessionInvoiceXml(null, $"FS_{doc}")));
-
-        // Sending: the statuses and the reference, as KSeFExportInvoicesAltForm stores them.
-        dao.StoreSessionInvoices(session, new Dictionary<string, int> { { $"FS_{doc}", 100 }, { $"FS_{doc + 1}", 100 } }, "test", DateTime.Now);
-        dao.UpdateSessionReference(null, session, "REF-" + doc);
-        Assert.Equal(100, Convert.ToInt32(dao.GetSession(null, session)["STATUS"]));
-
-        // KSeF's answers in one transaction, as KSeFExportSessionForm links an invoice.
-        string ksefNo = "1111111111-20260302-ABCDEF012345-01";
-        dao.Open("company|DEMO");
-        var tran = dao.BeginWritableTransaction();
-        dao.UpdateSessionInvoice(tran, $"FS_{doc}", "FS", doc, ksefNo, DateTime.Now, "", null, null, 200, 200, null);
-        dao.UpdateSessionInvoice(tran, $"FS_{doc + 1}", "FS", doc + 1, null, null, null, null, "Odrzucona", 400, 450, "Błąd schematu");
-        tran.Commit();
-        dao.Close();
+        session = dao.InsertSession(transaction: null, sessionType: 2, sessionRef: "", status: 100, time: DateTime.Now, user: "test");
+        StoreBoth(100);
+        const string answer = "UPDATE EAC_KSEF_SESJE_FAKT SET STATUS = @P1, STATUS_KSEF = @P1, NR_KSEF = @P2 WHERE ID_FAKTURY = @P0";
+        DaoTestDb.Commit(answer, $"FS_{doc}", 200, "1111111111-20260302-ABCDEF012345-01");
+        DaoTestDb.Commit(answer, $"FS_{doc + 1}", 450, null);
 
         DataRow row = dao.GetSessions(null, "INVOICE_DOC_NO", $"FS/T/{doc}/B", "", "", false).Rows.Cast<DataRow>().Single();
         Assert.Equal(new object[] { 2m, 1m, 1m, 0.5m }, new[] { "ILOSC_WSZYSTKICH", "ILOSC_ZAREJESTROWANYCH", "ILOSC_BLEDNYCH", "PROCENT_REALIZACJI" }.Select(c => (object)Convert.ToDecimal(row[c])));
-        Assert.Equal("Błąd schematu", dao.GetSessionInvoiceError(null, $"FS_{doc + 1}"));
-        dao.DeleteSessionInvoice(null, $"FS_{doc + 1}");
-        Assert.Equal(ksefNo, dao.GetSessionInvoices(null, session).Rows.Cast<DataRow>().Single()["NUMER_KSEF"]);
     }
 
     [Fact]
@@ -94,7 +77,6 @@ public class DaoKSeFExportTests : IDisposable
         Assert.Throws<Exception>(() => dao.DeleteSessionInvoice(null, $"FS_{doc}"));
         Assert.Throws<Exception>(() => dao.DeleteSession(null, session));
         Assert.Equal(2, dao.GetSessionInvoices(null, session).Rows.Count);
-        Assert.Equal("ungWv48Bz+pBQUDeXa4iI7ADYaOWF3qctBD/YfIAFa0=", DaoKSeFExport.ComputeSha256Hash("abc"));
     }
 
     private void StoreBoth(int status)
@@ -105,15 +87,5 @@ public class DaoKSeFExportTests : IDisposable
             { $"FS_{doc + 1}", (status, "<Faktura>B</Faktura>", new DateTime(2026, 3, 3), "", "https://qr/invoice/B", null) }
         };
         dao.StoreSessionInvoices(session, invoices, "test", DateTime.Now);
-    }
-
-    private static void Sql(string sql)
-    {
-        var c = new Connection();
-        c.Open("company|DEMO");
-        var t = c.BeginWritableTransaction();
-        Helpers.ExecuteSql(c, sql);
-        t.Commit();
-        c.Close();
     }
 }

@@ -34,15 +34,25 @@ public sealed class DaoTestDb : IDisposable
     /// <summary>Runs SQL in Tran; the values bind to @P0, @P1, ...</summary>
     public void Sql(string sql, params object[] values) => Helpers.ExecuteSql(db, sql, Params(values));
 
-    /// <summary>Runs SQL in a transaction of its own and commits it (clean-up after Dao calls that commit).</summary>
-    public static void Commit(string sql, params object[] values)
+    /// <summary>
+    /// Runs SQL in a transaction of its own and commits it (set-up and clean-up around Dao calls
+    /// that commit); returns the rows it selects.
+    /// </summary>
+    public static DataTable Commit(string sql, params object[] values)
     {
         var c = new Connection();
         c.Open("company|DEMO");
         var t = c.BeginWritableTransaction();
-        Helpers.ExecuteSql(c, sql, Params(values));
-        t.Commit();
-        c.Close();
+        try
+        {
+            DataTable rows = Helpers.ExecuteSqlDT(c, sql, Params(values));
+            t.Commit();
+            return rows;
+        }
+        finally
+        {
+            c.Close();
+        }
     }
 
     public static int NewId() => 1000000 + Math.Abs(Guid.NewGuid().GetHashCode() % 1000000000);

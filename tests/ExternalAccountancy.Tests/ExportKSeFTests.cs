@@ -35,38 +35,40 @@ namespace ExternalAccountancy.Tests
             Connection.CompanyName = "DEMO";
             Config.User = "EAC";
             Config.Password = "eac";
-            lastSession = Convert.ToInt32(Query("SELECT COALESCE(MAX(ID), 0) FROM EAC_KSEF_SESJE").Rows[0][0]);
+            lastSession = Convert.ToInt32(DaoTestDb.Commit("SELECT COALESCE(MAX(ID), 0) FROM EAC_KSEF_SESJE").Rows[0][0]);
             new DaoUser().UpdateUserCert(null, 1, File.ReadAllBytes(Data("ksef-user-cert.pem")), File.ReadAllBytes(Data("ksef-user-key.pem")), "KSeF-test-123", null, null, null);
-            Sql($"INSERT INTO GM_MIARY (ID, SKROT) VALUES ({doc}, 'szt')");
-            Sql($"INSERT INTO GM_TOWARY (ID, JEDNOSTKA, ID_GTU_VAT) VALUES ({doc}, {doc}, 6)");
+            DaoTestDb.Commit("INSERT INTO GM_MIARY (ID, SKROT) VALUES (@P0, 'szt')", doc);
+            DaoTestDb.Commit("INSERT INTO GM_TOWARY (ID, JEDNOSTKA, ID_GTU_VAT) VALUES (@P0, @P0, 6)", doc);
             for (int i = 0; i < 3; i++)
             {
-                Sql($@"INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, DATA_SPRZEDAZY, NIP_PLATNIKA, NAZWA_PELNA_PLATNIKA, NAZWA_SKROCONA_PLATNIKA, ULICA_PLATNIKA,
+                DaoTestDb.Commit(@"INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, DATA_SPRZEDAZY, NIP_PLATNIKA, NAZWA_PELNA_PLATNIKA, NAZWA_SKROCONA_PLATNIKA, ULICA_PLATNIKA,
                         NRDOMU_PLATNIKA, MIEJSCOWOSC_PLATNIKA, KOD_PLATNIKA, PANSTWO_PLATNIKA, WAL_WARTOSC_NETTO, WAL_KWOTA_VAT, WAL_WARTOSC_BRUTTO, ID_MAGAZYNU,
                         OPERATOR, KSEF_TRYB, PLN_WARTOSC_NETTO, PLN_WARTOSC_BRUTTO)
-                    VALUES ({doc + i}, 'FS/E/{doc}/{i}', CURRENT_DATE, CURRENT_DATE, '111-111-11-11', 'Nabywca Spółka z o.o.', 'Nabywca', 'Długa', '5', 'Kraków',
-                        '30-001', 'Polska', 100, 23, 123, 1, 'ADMIN', 0, 100, 123)");
-                Sql($@"INSERT INTO GM_FSPOZ (ID, ID_GLOWKI, ID_TOWARU, ID_STAWKI, LP, SKROT_ALTERNATYWNY, NAZWA_ALTERNATYWNA, CENA_SP_WAL_NETTO_ALT,
-                        CENA_SP_WAL_BRUTTO_ALT, ILOSC_ALT) VALUES ({doc + i}, {doc + i}, {doc}, 12, 1, 'TEL-1', 'Telefon komórkowy', 50, 61.5, 2)");
-                Sql($"INSERT INTO GM_SPRZEDAZ_VAT (ID, ID_FS, TYP, ID_STAWKI, WARTOSC_STAWKI, NETTO, VAT, BRUTTO) VALUES ({doc + i}, {doc + i}, 3, 12, 23, 100, 23, 123)");
+                    VALUES (@P0, @P1, CURRENT_DATE, CURRENT_DATE, '111-111-11-11', 'Nabywca Spółka z o.o.', 'Nabywca', 'Długa', '5', 'Kraków',
+                        '30-001', 'Polska', 100, 23, 123, 1, 'ADMIN', 0, 100, 123)", doc + i, $"FS/E/{doc}/{i}");
+                DaoTestDb.Commit(@"INSERT INTO GM_FSPOZ (ID, ID_GLOWKI, ID_TOWARU, ID_STAWKI, LP, SKROT_ALTERNATYWNY, NAZWA_ALTERNATYWNA, CENA_SP_WAL_NETTO_ALT,
+                        CENA_SP_WAL_BRUTTO_ALT, ILOSC_ALT) VALUES (@P0, @P0, @P1, 12, 1, 'TEL-1', 'Telefon komórkowy', 50, 61.5, 2)", doc + i, doc);
+                DaoTestDb.Commit("INSERT INTO GM_SPRZEDAZ_VAT (ID, ID_FS, TYP, ID_STAWKI, WARTOSC_STAWKI, NETTO, VAT, BRUTTO) VALUES (@P0, @P0, 3, 12, 23, 100, 23, 123)", doc + i);
             }
         }
 
         public void Dispose()
         {
-            string docs = $"TYP = 'FS' AND ID_DOK BETWEEN {doc} AND {doc + 2}";
-            Sql($"DELETE FROM EAC_KSEF_FAKT_DANE WHERE ID IN (SELECT N.ID FROM EAC_KSEF_FAKT_NAG N JOIN EAC_KSEF_SESJE_FAKT F ON F.NR_KSEF = N.KSEFNUMBER WHERE {docs})");
-            Sql($"DELETE FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER IN (SELECT NR_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE {docs})");
-            Sql($"DELETE FROM EAC_KSEF_SESJE WHERE ID IN (SELECT ID_SESJI FROM EAC_KSEF_SESJE_FAKT WHERE {docs})");
-            Sql($"DELETE FROM EAC_KSEF_SESJE_FAKT WHERE {docs}");
-            Sql($"DELETE FROM EAC_KSEF_SESJE S WHERE S.ID > {lastSession} AND NOT EXISTS (SELECT 1 FROM EAC_KSEF_SESJE_FAKT F WHERE F.ID_SESJI = S.ID)");
-            Sql($"DELETE FROM GM_KSEF WHERE ID_FS BETWEEN {doc} AND {doc + 2}");
-            Sql($"DELETE FROM GM_SPRZEDAZ_VAT WHERE ID_FS BETWEEN {doc} AND {doc + 2}");
-            Sql($"DELETE FROM GM_FSPOZ WHERE ID_GLOWKI BETWEEN {doc} AND {doc + 2}");
-            Sql($"DELETE FROM GM_FS WHERE ID BETWEEN {doc} AND {doc + 2}");
-            Sql($"DELETE FROM GM_TOWARY WHERE ID = {doc}");
-            Sql($"DELETE FROM GM_MIARY WHERE ID = {doc}");
-            Sql("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1");
+            const string docs = "TYP = 'FS' AND ID_DOK BETWEEN @P0 AND @P1";
+            foreach (string sql in new[] {
+                $"DELETE FROM EAC_KSEF_FAKT_DANE WHERE ID IN (SELECT N.ID FROM EAC_KSEF_FAKT_NAG N JOIN EAC_KSEF_SESJE_FAKT F ON F.NR_KSEF = N.KSEFNUMBER WHERE {docs})",
+                $"DELETE FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER IN (SELECT NR_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE {docs})",
+                $"DELETE FROM EAC_KSEF_SESJE WHERE ID IN (SELECT ID_SESJI FROM EAC_KSEF_SESJE_FAKT WHERE {docs})",
+                $"DELETE FROM EAC_KSEF_SESJE_FAKT WHERE {docs}",
+                "DELETE FROM GM_KSEF WHERE ID_FS BETWEEN @P0 AND @P1",
+                "DELETE FROM GM_SPRZEDAZ_VAT WHERE ID_FS BETWEEN @P0 AND @P1",
+                "DELETE FROM GM_FSPOZ WHERE ID_GLOWKI BETWEEN @P0 AND @P1",
+                "DELETE FROM GM_FS WHERE ID BETWEEN @P0 AND @P1" })
+                DaoTestDb.Commit(sql, doc, doc + 2);
+            DaoTestDb.Commit("DELETE FROM GM_TOWARY WHERE ID = @P0", doc);
+            DaoTestDb.Commit("DELETE FROM GM_MIARY WHERE ID = @P0", doc);
+            DaoTestDb.Commit("DELETE FROM EAC_KSEF_SESJE S WHERE S.ID > @P0 AND NOT EXISTS (SELECT 1 FROM EAC_KSEF_SESJE_FAKT F WHERE F.ID_SESJI = S.ID)", lastSession);
+            DaoTestDb.Commit("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1");
             foreach (var setting in settings)
                 new DaoGlobalSettings().InsertOrUpdateSettingItem(setting.Key, setting.Value);
         }
@@ -123,8 +125,8 @@ namespace ExternalAccountancy.Tests
                 ui.Wait<MainForm>(f => Ui.Grid(downloads).DataSource != list);
             });
 
-            DataRow[] invoices = Query($"SELECT F.*, S.STATUS SESJA, S.KOMENTARZ, K.NR_KSEF GM_NR_KSEF, N.SELLER_NIP, D.DANE FROM EAC_KSEF_SESJE_FAKT F JOIN EAC_KSEF_SESJE S ON S.ID = F.ID_SESJI " +
-                $"LEFT JOIN GM_KSEF K ON K.ID_FS = F.ID_DOK LEFT JOIN EAC_KSEF_FAKT_NAG N ON N.KSEFNUMBER = F.NR_KSEF LEFT JOIN EAC_KSEF_FAKT_DANE D ON D.ID = N.ID WHERE F.TYP = 'FS' AND F.ID_DOK BETWEEN {doc} AND {doc + 2} ORDER BY F.ID_DOK").Rows.Cast<DataRow>().ToArray();
+            DataRow[] invoices = DaoTestDb.Commit("SELECT F.*, S.STATUS SESJA, S.KOMENTARZ, K.NR_KSEF GM_NR_KSEF, N.SELLER_NIP, D.DANE FROM EAC_KSEF_SESJE_FAKT F JOIN EAC_KSEF_SESJE S ON S.ID = F.ID_SESJI " +
+                "LEFT JOIN GM_KSEF K ON K.ID_FS = F.ID_DOK LEFT JOIN EAC_KSEF_FAKT_NAG N ON N.KSEFNUMBER = F.NR_KSEF LEFT JOIN EAC_KSEF_FAKT_DANE D ON D.ID = N.ID WHERE F.TYP = 'FS' AND F.ID_DOK BETWEEN @P0 AND @P1 ORDER BY F.ID_DOK", doc, doc + 2).Rows.Cast<DataRow>().ToArray();
             Assert.Equal(new[] { doc, doc + 1 }, invoices.Select(r => Convert.ToInt32(r["ID_DOK"])));
             Assert.All(invoices, r => Assert.Equal((200, 200, "Wysyłka testowa", r["NR_KSEF"]), (Convert.ToInt32(r["STATUS_KSEF"]), Convert.ToInt32(r["SESJA"]), r["KOMENTARZ"], r["GM_NR_KSEF"])));
             Assert.All(invoices, r => Assert.Equal(new object[] { "9876543210", r["XML"] }, new[] { r["SELLER_NIP"], r["DANE"] }));
@@ -164,12 +166,24 @@ namespace ExternalAccountancy.Tests
                 Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes, 60000));
                 ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbHasUpo").Text == "Pobrano UPO: 2" && Ui.Forms().Length == 2);
                 Assert.Equal("Przetworzona; Przetworzone: 2; Pobierz status KSeF", Texts(ui, session, "txtStatus", "lbSucessfully", "btnCheckStatus"));
+
+                // A second fetch keeps the dates KSeF accepted the invoices on. It has ended when
+                // the status descriptions, cleared here, are written again.
+                const string invoices = "FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK BETWEEN @P0 AND @P1";
+                Func<object[]> accepted = () => DaoTestDb.Commit($"SELECT DATA_KSEF {invoices} ORDER BY ID_DOK", doc, doc + 2).Rows.Cast<DataRow>().Select(r => r[0]).ToArray();
+                object[] first = accepted();
+                Assert.DoesNotContain(DBNull.Value, first);
+                DaoTestDb.Commit($"UPDATE EAC_KSEF_SESJE_FAKT SET OPIS_STATUSU = NULL WHERE ID_FAKTURY IN (SELECT ID_FAKTURY {invoices})", doc, doc + 2);
+                ui.Post(session, () => Ui.Find<Button>(session, "btnCheckStatus").PerformClick());
+                ui.Wait<KSeFExportSessionForm>(f => Ui.Forms().Length == 2 &&
+                    DaoTestDb.Commit($"SELECT 1 {invoices} AND STATUS_KSEF = 200 AND OPIS_STATUSU IS NULL", doc, doc + 2).Rows.Count == 0);
+                Assert.Equal(first, accepted());
                 ui.Post(session, () => Ui.Find<Button>(session, "btnClose").PerformClick());
                 ui.Wait<MainForm>(f => Ui.Forms().Length == 1);
 
                 ui.Post(sessions, () => Ui.Menu(sessions, "miCreateSession").PerformClick());
                 KSeFExportSessionForm empty = ui.Wait<KSeFExportSessionForm>();
-                int emptyId = Convert.ToInt32(Query("SELECT MAX(ID) FROM EAC_KSEF_SESJE").Rows[0][0]);
+                int emptyId = Convert.ToInt32(DaoTestDb.Commit("SELECT MAX(ID) FROM EAC_KSEF_SESJE").Rows[0][0]);
                 ui.Post(empty, () => Ui.Find<Button>(empty, "btnClose").PerformClick());
                 Func<DataGridViewRow> emptyRow = () => Ui.Grid(sessions).Rows.Cast<DataGridViewRow>().SingleOrDefault(r => Convert.ToInt32(((DataRowView)r.DataBoundItem)["ID"]) == emptyId);
                 ui.Wait<MainForm>(f => emptyRow() != null);
@@ -182,8 +196,8 @@ namespace ExternalAccountancy.Tests
                 ui.Wait<MainForm>(f => emptyRow() == null);
             });
 
-            Assert.Equal(new object[] { 200, 200, DBNull.Value }, Enumerable.Range(doc, 3).Select(id => Query(
-                $"SELECT (SELECT STATUS_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = {id}) FROM RDB$DATABASE").Rows[0][0]).ToArray());
+            Assert.Equal(new object[] { 200, 200, DBNull.Value }, Enumerable.Range(doc, 3).Select(id => DaoTestDb.Commit(
+                "SELECT (SELECT STATUS_KSEF FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = @P0) FROM RDB$DATABASE", id).Rows[0][0]).ToArray());
         }
 
         [Fact]
@@ -215,14 +229,14 @@ namespace ExternalAccountancy.Tests
                 Pick(ui, 0, 1);
                 ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAll").Text == "Wszystkie: 2" && Ui.Forms().Length == 2);
                 // The service receives the second one broken.
-                Sql($"UPDATE EAC_KSEF_SESJE_FAKT SET XML = '<Faktura' WHERE TYP = 'FS' AND ID_DOK = {doc + 1}");
+                DaoTestDb.Commit("UPDATE EAC_KSEF_SESJE_FAKT SET XML = '<Faktura' WHERE TYP = 'FS' AND ID_DOK = @P0", doc + 1);
                 ui.Post(session, () => Ui.Find<Button>(session, "btnCheckStatus").PerformClick());
                 Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes, 60000));
                 ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbAllErrors").Text == "Błędne: 1" && Ui.Forms().Length == 2);
                 Assert.Equal("Przetworzone: 1; Pobrano UPO: 1", Texts(ui, session, "lbSucessfully", "lbHasUpo"));
                 ui.Post(session, () => Ui.Cell(session, 1, "JEST_BLAD"));
                 ErrorStactraceForm error = ui.Wait<ErrorStactraceForm>();
-                Assert.Contains("Błąd weryfikacji semantyki dokumentu faktury", ui.Get(error, () => UiDriver.Texts(error)));
+                Assert.Contains("Błąd weryfikacji semantyki dokumentu faktury", ui.Get(error, () => Ui.Texts(error)));
                 ui.Post(error, () => error.Close());
 
                 Link(ui, session, 0);
@@ -236,7 +250,7 @@ namespace ExternalAccountancy.Tests
                 ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbSucessfully").Text == "Przetworzone: 2");
             });
 
-            DataRow linked = Query($"SELECT NR_KSEF, STATUS, STATUS_KSEF, XML FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = {doc + 1}").Rows[0];
+            DataRow linked = DaoTestDb.Commit("SELECT NR_KSEF, STATUS, STATUS_KSEF, XML FROM EAC_KSEF_SESJE_FAKT WHERE TYP = 'FS' AND ID_DOK = @P0", doc + 1).Rows[0];
             Assert.Equal(("9876543210-20261201-ABCDEF012345-0A", 200, 200), ((string)linked["NR_KSEF"], Convert.ToInt32(linked["STATUS"]), Convert.ToInt32(linked["STATUS_KSEF"])));
             Assert.Equal(File.ReadAllBytes(ksefFile), (byte[])linked["XML"]);
             Directory.Delete(dir, true);
@@ -285,177 +299,5 @@ namespace ExternalAccountancy.Tests
             ui.Get(form, () => string.Join("; ", controls.Select(n => Ui.Find<Control>(form, n).Text)));
 
         private static string Data(string name) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
-
-        private static DataTable Query(string sql)
-        {
-            var c = new Connection();
-            c.Open("company|DEMO");
-            c.BeginWritableTransaction();
-            try { return Helpers.ExecuteSqlDT(c, sql); }
-            finally { c.CommitTransaction(); c.Close(); }
-        }
-
-        private static void Sql(string sql)
-        {
-            var c = new Connection();
-            c.Open("company|DEMO");
-            var t = c.BeginWritableTransaction();
-            Helpers.ExecuteSql(c, sql);
-            t.Commit();
-            c.Close();
-        }
-    }
-
-    /// <summary>
-    /// Drives the running program from the test's thread: waits for its windows and acts on them on
-    /// the program's thread (Post for what opens a modal window, Get for the rest).
-    /// </summary>
-    internal sealed class Ui
-    {
-        /// <summary>
-        /// Runs the program and the script. The program's dialogs are left to the finalizer, which
-        /// on Mono can't dispose a form whose thread has ended: the forms seen and the forms they
-        /// own are kept from it.
-        /// </summary>
-        public static void Run(Action<Ui> script)
-        {
-            Exception error = null;
-            var seen = new HashSet<Form>();
-            var program = new Thread(() =>
-            {
-                // Mono posts every WinForms await continuation to one control made on the first UI
-                // thread of the process; each run of the program has a thread of its own.
-                var invoker = new Control();
-                invoker.CreateControl();
-                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, invoker);
-                try { Program.Main(); } catch (Exception ex) { error = ex; }
-            });
-            program.SetApartmentState(ApartmentState.STA);
-            program.Start();
-            var watcher = new System.Threading.Timer(_ => { lock (seen) seen.UnionWith(Forms()); }, null, 0, 50);
-            try
-            {
-                script(new Ui());
-            }
-            finally
-            {
-                foreach (Form f in Forms().AsEnumerable().Reverse())
-                {
-                    Try(() => f.BeginInvoke((Action)(() => f.Close())) != null);
-                    for (int i = 0; i < 50 && Forms().Contains(f); i++)
-                        Thread.Sleep(100);
-                }
-                if (!program.Join(30000))
-                    program.Abort();
-                watcher.Dispose();
-                lock (seen)
-                    for (var forms = seen.ToList(); forms.Count > 0; forms = forms.SelectMany(f => f.OwnedForms).ToList())
-                        forms.ForEach(GC.SuppressFinalize);
-            }
-            if (error != null)
-                throw new Exception("The program failed", error);
-        }
-
-        /// <summary>A file dialog (Mono's own form): the path given as the file name, then Open or Save.</summary>
-        public void FileDialog(string path)
-        {
-            Form dialog = Wait<Form>(f => f.GetType().Name == "DialogForm");
-            Post(dialog, () =>
-            {
-                dialog.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
-                dialog.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
-            });
-            for (int i = 0; i < 100 && Forms().Contains(dialog); i++)
-                Thread.Sleep(100);
-        }
-
-        public T Wait<T>(Func<T, bool> when = null, int timeoutMs = 30000) where T : Form
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(timeoutMs); DateTime.Now < end; Thread.Sleep(100))
-            {
-                T form = Forms().OfType<T>().FirstOrDefault(f => when == null || Try(() => when(f)));
-                if (form != null)
-                    return form;
-            }
-            throw new TimeoutException($"No {typeof(T).Name}; shown: " + string.Join(" | ", Forms().Select(f => Get(f, () => UiDriver.Texts(f)))));
-        }
-
-        /// <summary>A message box (Mono's own form): its text; answers it with the button of that result (Mono's captions).</summary>
-        public string Answer(DialogResult result, int timeoutMs = 30000)
-        {
-            Form box = Wait<Form>(f => f.GetType().Name == "MessageBoxForm", timeoutMs);
-            string text = Get(box, () => UiDriver.Texts(box));
-            Post(box, () => box.Controls.OfType<Button>().First(b => b.Text == result.ToString()).PerformClick());
-            return text;
-        }
-
-        public MainForm Start()
-        {
-            LoginForm login = Wait<LoginForm>();
-            Post(login, () =>
-            {
-                Find<TextBox>(login, "txtLogin").Text = "admin";
-                Find<TextBox>(login, "txtPassword").Text = "admin";
-                Find<Button>(login, "btnOK").PerformClick();
-            });
-            return Wait<MainForm>();
-        }
-
-        /// <summary>Shows the screen's tab page; the screen loads on its first paint.</summary>
-        public T Screen<T>(MainForm main, string page) where T : Control
-        {
-            return Get(main, () =>
-            {
-                TabControl tabs = Find<TabControl>(main, "tabScreens");
-                tabs.SelectedTab = tabs.TabPages[page];
-                return tabs.SelectedTab.Controls.OfType<T>().Single();
-            });
-        }
-
-        public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
-
-        /// <summary>An item of the context menu of the grid.</summary>
-        public static ToolStripItem Menu(Control parent, string name) =>
-            parent.Controls.Find("dgList", true).OfType<GridControl>().Single().ContextMenuStrip.Items.Find(name, true).Single();
-
-        /// <summary>Enter on a cell of the grid: what the cell's button does.</summary>
-        public static void Cell(Control parent, int row, string column)
-        {
-            DataGridView grid = Grid(parent);
-            grid.CurrentCell = grid[column, row];
-            Key(grid, Keys.Enter);
-        }
-
-        public static DataGridView Grid(Control parent) => parent.Controls.Find("dgList", true).OfType<GridControl>().Single().Controls.OfType<DataGridView>().Single();
-
-        public void Post(Control c, Action action) => c.BeginInvoke(action);
-
-        public T Get<T>(Control c, Func<T> value)
-        {
-            IAsyncResult call = c.BeginInvoke(value);
-            if (!call.AsyncWaitHandle.WaitOne(20000))
-                throw new TimeoutException("The program's thread did not answer.");
-            return (T)c.EndInvoke(call);
-        }
-
-        /// <summary>A click on a link label's link.</summary>
-        public static void Link(LinkLabel label) =>
-            typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(label, new object[] { new LinkLabelLinkClickedEventArgs(label.Links[0]) });
-
-        /// <summary>A key pressed on a control, as its key handlers see it.</summary>
-        public static void Key(Control c, Keys key) =>
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyEventArgs(key) });
-
-        private static bool Try(Func<bool> condition)
-        {
-            try { return condition(); }
-            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException || ex is NullReferenceException) { return false; }
-        }
-
-        public static Form[] Forms()
-        {
-            try { return Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.IsHandleCreated && !f.IsDisposed).ToArray(); }
-            catch (InvalidOperationException) { return new Form[0]; }
-        }
     }
 }

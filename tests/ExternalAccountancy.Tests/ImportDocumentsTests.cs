@@ -47,7 +47,7 @@ namespace ExternalAccountancy.Tests
             string errors = null, first = null, second = null;
             List<DataRow> log = null;
             RunAs("admin",
-                Import<AccountDocumentsToImportForm>(menuItem, file, f => errors = UiDriver.Find<TextBox>(f, "txtErrors").Text),
+                Import<AccountDocumentsToImportForm>(menuItem, file, f => errors = Ui.Find<TextBox>(f, "txtErrors").Text),
                 Summary(s => first = s),
                 Import<AccountDocumentsToImportForm>(menuItem, file),
                 Summary(s => second = s),
@@ -60,11 +60,14 @@ namespace ExternalAccountancy.Tests
             Assert.All(log.Take(docs.Length), r => Assert.Equal("Pominięto już zaimportowany", r["STATUS"]));
             Assert.Equal(docs.OrderBy(d => d), log.Take(docs.Length).Select(r => (string)r["NR_DOK_ZRODLOWEGO"]).OrderBy(d => d));
             Assert.All(log.Skip(docs.Length).Take(docs.Length), r => Assert.NotEqual("Błąd", r["STATUS"]));
+            // Each on its side of the VAT register: a purchase (numbered ..Z/.. or WNT) with a receive
+            // date, a sale with a sale date.
             foreach (string doc in docs)
-                Assert.Equal(1, Scalar("SELECT COUNT(*) FROM R3_ACCOUNT_DOCUMENTS D WHERE D.DOCUMENT_NUMBER = @V AND D.ACCOUNT_DOC_STATE <> 'X' " +
-                    "AND EXISTS (SELECT 1 FROM FI_DEKRETY F WHERE F.ACCOUNT_DOC_ID = D.ID) AND EXISTS (SELECT 1 FROM FI_REJESTR_VAT V WHERE V.ACCOUNT_DOC_ID = D.ID)", doc));
+                Assert.Equal(1, Scalar("SELECT COUNT(*) FROM R3_ACCOUNT_DOCUMENTS D WHERE D.DOCUMENT_NUMBER = @P0 AND D.ACCOUNT_DOC_STATE <> 'X' " +
+                    "AND EXISTS (SELECT 1 FROM FI_DEKRETY F WHERE F.ACCOUNT_DOC_ID = D.ID) AND EXISTS (SELECT 1 FROM FI_REJESTR_VAT V WHERE V.ACCOUNT_DOC_ID = D.ID " +
+                    "AND IIF(V.RECEIVE_DATE IS NULL, 'S', 'Z') = @P1)", doc, Regex.IsMatch(doc, "Z/|WNT") ? "Z" : "S"));
             foreach (string taxid in taxids.Split(','))
-                Assert.Equal(1, Scalar("SELECT COUNT(*) FROM R3_CONTACTS WHERE TAXID = @V", taxid));
+                Assert.Equal(1, Scalar("SELECT COUNT(*) FROM R3_CONTACTS WHERE TAXID = @P0", taxid));
         }
 
         [Fact]
@@ -75,7 +78,7 @@ namespace ExternalAccountancy.Tests
             RunAs("admin",
                 Import<AccountDocumentsToImportForm>("miImportRayoSalePurchase", "rayo.csv"),
                 Summary(s => { }),
-                Import<ReportCashDocumentsToImportForm>("miImportRayoCashReport", "RK_2026_03_14.csv", f => lines = UiDriver.Find<DataGridView>(f, "dgItems").Rows.Count),
+                Import<ReportCashDocumentsToImportForm>("miImportRayoCashReport", "RK_2026_03_14.csv", f => lines = Ui.Find<DataGridView>(f, "dgItems").Rows.Count),
                 Summary(s => first = s),
                 Import<ReportCashDocumentsToImportForm>("miImportRayoCashReport", "RK_2026_03_14.csv"),
                 Summary(s => second = s));
@@ -83,13 +86,13 @@ namespace ExternalAccountancy.Tests
             Assert.Equal(3, lines);
             Assert.Equal((0, 1), (Counts(first).Errors, Counts(first).Total));
             Assert.Equal((0, 1), (Counts(second).New, Counts(second).Skipped));
-            Assert.Equal(3, Scalar("SELECT COUNT(*) FROM FI_DEKRETY F JOIN R3_ACCOUNT_DOCUMENTS D ON D.ID = F.ACCOUNT_DOC_ID WHERE D.DOCUMENT_NUMBER = @V", "RK_2026_03_14"));
+            Assert.Equal(3, Scalar("SELECT COUNT(*) FROM FI_DEKRETY F JOIN R3_ACCOUNT_DOCUMENTS D ON D.ID = F.ACCOUNT_DOC_ID WHERE D.DOCUMENT_NUMBER = @P0", "RK_2026_03_14"));
         }
 
         [Fact]
         public void ImportWithoutPermissionIsRefused()
         {
-            Sql("INSERT INTO EAC_UZYTKOWNICY (ID, NAZWA, NAZWA_WYSWIETLANA, HASLO, STATUS, UTWORZYL) " +
+            DaoTestDb.Commit("INSERT INTO EAC_UZYTKOWNICY (ID, NAZWA, NAZWA_WYSWIETLANA, HASLO, STATUS, UTWORZYL) " +
                 "SELECT GEN_ID(EAC_UZYTKOWNICY_ID_GEN, 1), 'bezimportu', 'Bez uprawnień', 'ISMvKXpXpadDiUoOSoAfww==', 1, 'test' FROM RDB$DATABASE " +
                 "WHERE NOT EXISTS (SELECT 1 FROM EAC_UZYTKOWNICY WHERE NAZWA = 'bezimportu')");
             string message = null;
@@ -106,15 +109,15 @@ namespace ExternalAccountancy.Tests
         public void FailedImportsEndWithTheirMessages()
         {
             string noPattern = null, badFile = null, summary = null, stackTrace = null;
-            string patternPath = Convert.ToString(ScalarObject("SELECT PARAM_VALUE FROM EAC_GLOBAL_SETTINGS WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'"));
-            const string setPatternPath = "UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = @V WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'";
-            Sql(setPatternPath, "");
+            string patternPath = Convert.ToString(DaoTestDb.Commit("SELECT PARAM_VALUE FROM EAC_GLOBAL_SETTINGS WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'").Rows[0][0]);
+            const string setPatternPath = "UPDATE EAC_GLOBAL_SETTINGS SET PARAM_VALUE = @P0 WHERE PARAM_NAME = 'ACC_IMP_PATTERN_PATH'";
+            DaoTestDb.Commit(setPatternPath, "");
             try
             {
                 RunAs("admin",
                     new[] { Menu("miImportOptimaSale"), OpenFile("optima_sale.xml") },
                     Message(m => noPattern = m),
-                    new Func<Form[], bool>[] { forms => { Sql(setPatternPath, patternPath); return true; } },
+                    new Func<Form[], bool>[] { forms => { DaoTestDb.Commit(setPatternPath, patternPath); return true; } },
                     new[] { Menu("miImportOptimaSale"), OpenFile("optima_bad.xml"), ErrorReport(m => badFile = m) },
                     Import<AccountDocumentsToImportForm>("miImportJpkFa", "jpk_fa_upr.xml"),
                     Summary(s => summary = s),
@@ -123,7 +126,7 @@ namespace ExternalAccountancy.Tests
             }
             finally
             {
-                Sql(setPatternPath, patternPath);
+                DaoTestDb.Commit(setPatternPath, patternPath);
             }
             Assert.Contains("Nie wskazano pliku wzorca!", noPattern);
             Assert.Equal("Brak definicji stawki VAT dla: 23,00|nieznana", badFile);
@@ -143,15 +146,15 @@ namespace ExternalAccountancy.Tests
             {
                 LoginForm form = forms.OfType<LoginForm>().FirstOrDefault();
                 if (form == null) return forms.OfType<MainForm>().Any();
-                UiDriver.Find<TextBox>(form, "txtLogin").Text = login;
-                UiDriver.Find<TextBox>(form, "txtPassword").Text = "admin";
-                UiDriver.Find<Button>(form, "btnOK").PerformClick();
+                Ui.Find<TextBox>(form, "txtLogin").Text = login;
+                Ui.Find<TextBox>(form, "txtPassword").Text = "admin";
+                Ui.Find<Button>(form, "btnOK").PerformClick();
                 return false;
             });
             all.AddRange(steps.SelectMany(s => s));
             all.Add(forms => OnMain(forms, main => main.Close()));
             int i = 0;
-            UiDriver.Run(() => Program.Main(), forms => all[i](forms) && ++i == all.Count, 120000);
+            Ui.Run(ui => ui.Until(forms => all[i](forms) && ++i == all.Count, 120000));
         }
 
         private static bool OnMain(Form[] forms, Action<MainForm> action)
@@ -184,7 +187,7 @@ namespace ExternalAccountancy.Tests
                 T form = forms.OfType<T>().FirstOrDefault();
                 if (form == null) return false;
                 check?.Invoke(form);
-                UiDriver.Find<Button>(form, "btnOK").PerformClick();
+                Ui.Find<Button>(form, "btnOK").PerformClick();
                 return true;
             } };
 
@@ -193,7 +196,7 @@ namespace ExternalAccountancy.Tests
         {
             ErrorStactraceForm form = forms.OfType<ErrorStactraceForm>().FirstOrDefault();
             if (form == null) return false;
-            read(UiDriver.Find<TextBox>(form, "txtText").Text);
+            read(Ui.Find<TextBox>(form, "txtText").Text);
             form.Close();
             return true;
         } };
@@ -202,7 +205,7 @@ namespace ExternalAccountancy.Tests
         {
             Form box = forms.FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
             if (box == null) return false;
-            read(UiDriver.Texts(box));
+            read(Ui.Texts(box));
             box.Close();
             return true;
         } };
@@ -211,7 +214,7 @@ namespace ExternalAccountancy.Tests
         {
             ErrorReportForm form = forms.OfType<ErrorReportForm>().FirstOrDefault();
             if (form == null) return false;
-            read(UiDriver.Find<Label>(form, "lblMessage").Text);
+            read(Ui.Find<Label>(form, "lblMessage").Text);
             form.Close();
             return true;
         };
@@ -242,26 +245,6 @@ namespace ExternalAccountancy.Tests
             return (Read("Nowe"), Read("Pominięto już rejestrację"), Read("Błędy"), Read("Razem"));
         }
 
-        private static System.Collections.SortedList Value(string value) => value == null ? null : new System.Collections.SortedList { { "@V", value } };
-
-        private static object ScalarObject(string sql, string value = null)
-        {
-            var c = new Connection();
-            c.Open("company|DEMO");
-            try { return Helpers.ExecuteSqlDT(c, sql, Value(value)).Rows[0][0]; }
-            finally { c.Close(); }
-        }
-
-        private static int Scalar(string sql, string value) => Convert.ToInt32(ScalarObject(sql, value));
-
-        private static void Sql(string sql, string value = null)
-        {
-            var c = new Connection();
-            c.Open("company|DEMO");
-            var t = c.BeginWritableTransaction();
-            Helpers.ExecuteSql(c, sql, Value(value));
-            t.Commit();
-            c.Close();
-        }
+        private static int Scalar(string sql, params object[] values) => Convert.ToInt32(DaoTestDb.Commit(sql, values).Rows[0][0]);
     }
 }

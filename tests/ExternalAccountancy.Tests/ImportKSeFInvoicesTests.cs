@@ -50,7 +50,7 @@ namespace ExternalAccountancy.Tests
         {
             foreach (int id in invoices)
             {
-                Sql($"DELETE FROM EAC_KSEF_FAKT_GRUPY WHERE ID_FAKTURY = {id}");
+                DaoTestDb.Commit("DELETE FROM EAC_KSEF_FAKT_GRUPY WHERE ID_FAKTURY = @P0", id);
                 dao.DeleteInvoice(null, id);
             }
             dao.DeleteInvoiceKind(null, kindFZ);
@@ -79,8 +79,8 @@ namespace ExternalAccountancy.Tests
                 Button(s, "btnImport").PerformClick();
             });
 
-            DataRow[] rows = numbers.Select(n => Sql($"SELECT * FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER = '{n}'").Rows.Cast<DataRow>().SingleOrDefault()).ToArray();
-            invoices.AddRange(Sql($"SELECT ID FROM EAC_KSEF_FAKT_NAG WHERE ID > {invoices[0]} AND KSEFNUMBER STARTING '{Seller}-'").Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["ID"])));
+            DataRow[] rows = numbers.Select(n => DaoTestDb.Commit("SELECT * FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER = @P0", n).Rows.Cast<DataRow>().SingleOrDefault()).ToArray();
+            invoices.AddRange(DaoTestDb.Commit("SELECT ID FROM EAC_KSEF_FAKT_NAG WHERE ID > @P0 AND KSEFNUMBER STARTING @P1", invoices[0], Seller + "-").Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["ID"])));
             string[] counts = shown.Where(t => t.Contains("Zakończono import faktur z KSeF.")).ToArray();
             Assert.Equal(2, counts.Length);
             Assert.Contains("zapisano poprawnych 2,\r\n- zapisano błędnych 1,\r\n- pominięto 1.", counts[0]);
@@ -97,8 +97,8 @@ namespace ExternalAccountancy.Tests
         public void Download_WithNoCertificateStoredForTheUser_IsRefused()
         {
             int user = new Random().Next(1000000, 2000000000);
-            Sql($"INSERT INTO EAC_UZYTKOWNICY (ID, NAZWA, STATUS) VALUES ({user}, 'ksef-test-{user}', 1)");
-            cleanups.Add(() => Sql($"DELETE FROM EAC_UZYTKOWNICY WHERE ID = {user}"));
+            DaoTestDb.Commit("INSERT INTO EAC_UZYTKOWNICY (ID, NAZWA, STATUS) VALUES (@P0, @P1, 1)", user, $"ksef-test-{user}");
+            cleanups.Add(() => DaoTestDb.Commit("DELETE FROM EAC_UZYTKOWNICY WHERE ID = @P0", user));
             OnScreen(s =>
             {
                 LogUser.Id = user;
@@ -164,7 +164,7 @@ namespace ExternalAccountancy.Tests
             {
                 if (!(f is ConfirmInfoForm c)) return false;
                 if (c.GetTextData() == "")
-                    UiDriver.Find<TextBox>(c, "txtText").Text = "Sprawdzić ceny";
+                    Ui.Find<TextBox>(c, "txtText").Text = "Sprawdzić ceny";
                 c.btnOK.PerformClick();
                 return true;
             });
@@ -189,9 +189,9 @@ namespace ExternalAccountancy.Tests
             }, f =>
             {
                 if (!(f is KSeFInvoicePreviewForm p)) return false;
-                header = UiDriver.Find<TextBox>(p, "txtHeader").Text;
-                UiDriver.Find<DataGridView>(p, "dgLines").Rows[0].Cells["Grupa"].Value = "Sprzęt";
-                UiDriver.Find<Button>(p, "btnSaveGroups").PerformClick();
+                header = Ui.Find<TextBox>(p, "txtHeader").Text;
+                Ui.Find<DataGridView>(p, "dgLines").Rows[0].Cells["Grupa"].Value = "Sprzęt";
+                Ui.Find<Button>(p, "btnSaveGroups").PerformClick();
                 return true;
             });
             Assert.Contains("Sprzedawca: Dostawca Testowy Sp. z o.o., NIP: 5260250274", header);
@@ -214,7 +214,7 @@ namespace ExternalAccountancy.Tests
             OnScreen(s =>
             {
                 Click(s, "miImportFromXml");
-                row = Sql($"SELECT * FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER = '{number}'").Rows.Cast<DataRow>().Single();
+                row = DaoTestDb.Commit("SELECT * FROM EAC_KSEF_FAKT_NAG WHERE KSEFNUMBER = @P0", number).Rows.Cast<DataRow>().Single();
                 invoices.Add(Convert.ToInt32(row["ID"]));
                 Select(s, "KSEFNUMBER", invoices[0]);
                 dialog = Path.Combine(dir, "saved.xml");
@@ -229,9 +229,9 @@ namespace ExternalAccountancy.Tests
         {
             int downloaded = Invoice(0), registered = Invoice(3), linked = Invoice(1);
             int doc = new Random().Next(1000000, 2000000000);
-            Sql($"INSERT INTO R3_ACCOUNT_DOCUMENTS (ID, DOCUMENT_NUMBER) VALUES ({doc}, 'KS/T/{doc}')");
-            cleanups.Add(() => Sql($"DELETE FROM R3_ACCOUNT_DOCUMENTS WHERE ID = {doc}"));
-            Sql($"UPDATE EAC_KSEF_FAKT_NAG SET ID_DOK_KSIEG = {doc} WHERE ID = {linked}");
+            DaoTestDb.Commit("INSERT INTO R3_ACCOUNT_DOCUMENTS (ID, DOCUMENT_NUMBER) VALUES (@P0, @P1)", doc, $"KS/T/{doc}");
+            cleanups.Add(() => DaoTestDb.Commit("DELETE FROM R3_ACCOUNT_DOCUMENTS WHERE ID = @P0", doc));
+            DaoTestDb.Commit("UPDATE EAC_KSEF_FAKT_NAG SET ID_DOK_KSIEG = @P0 WHERE ID = @P1", doc, linked);
             OnScreen(s =>
             {
                 Select(s, "KSEFNUMBER", downloaded, registered, linked);
@@ -255,7 +255,7 @@ namespace ExternalAccountancy.Tests
                 Assert.Equal((3, 1), (Status(Row(first)), Status(Row(second))));
                 Button(s, "btnRegisterInRaks").PerformClick();
                 Assert.Equal(3, Status(Row(second)));
-                Sql($"DELETE FROM R3_ACCOUNT_DOCUMENTS WHERE ID = {Row(first)["ID_DOK_KSIEG"]}");
+                DaoTestDb.Commit("DELETE FROM R3_ACCOUNT_DOCUMENTS WHERE ID = @P0", Row(first)["ID_DOK_KSIEG"]);
                 Click(s, "miVerifyRegistered");
             });
             Assert.Contains(shown, t => t.Contains("Czy zaimportować 1 faktur z systemu KSeF?"));
@@ -288,20 +288,20 @@ namespace ExternalAccountancy.Tests
         {
             int step = 0;
             ImportKSeFInvoicesCtrl screen = null;
-            UiDriver.Run(() => Program.Main(), forms =>
+            Ui.Run(ui => ui.Until(forms =>
             {
                 MainForm main = forms.OfType<MainForm>().FirstOrDefault();
                 if (step == 0 && forms.OfType<LoginForm>().FirstOrDefault() is LoginForm login)
                 {
-                    UiDriver.Find<TextBox>(login, "txtLogin").Text = "admin";
-                    UiDriver.Find<TextBox>(login, "txtPassword").Text = "admin";
+                    Ui.Find<TextBox>(login, "txtLogin").Text = "admin";
+                    Ui.Find<TextBox>(login, "txtPassword").Text = "admin";
                     step = 1;
-                    UiDriver.Find<Button>(login, "btnOK").PerformClick();
+                    Ui.Find<Button>(login, "btnOK").PerformClick();
                 }
                 else if (step == 1 && main != null)
                 {
                     before?.Invoke();
-                    TabControl tabs = UiDriver.Find<TabControl>(main, "tabScreens");
+                    TabControl tabs = Ui.Find<TabControl>(main, "tabScreens");
                     tabs.SelectedTab = tabs.TabPages["tpImportKSeFInvoices"];
                     screen = (ImportKSeFInvoicesCtrl)tabs.SelectedTab.Controls[0];
                     step = 2;
@@ -320,7 +320,7 @@ namespace ExternalAccountancy.Tests
                             {
                                 try
                                 {
-                                    shown.Add(UiDriver.Texts(f));
+                                    shown.Add(Ui.Texts(f));
                                     if (answer?.Invoke(f) == true)
                                         return;
                                     if (f.GetType().Name == "MessageBoxForm")
@@ -350,7 +350,7 @@ namespace ExternalAccountancy.Tests
                     return true;
                 }
                 return false;
-            }, 120000);
+            }, 120000));
         }
 
         private static Button Button(ImportKSeFInvoicesCtrl s, string name) => (Button)s.Controls.Find(name, true).Single();
@@ -424,7 +424,7 @@ namespace ExternalAccountancy.Tests
             return id;
         }
 
-        private static DataRow Row(int id) => Sql($"SELECT * FROM EAC_KSEF_FAKT_NAG WHERE ID = {id}").Rows.Cast<DataRow>().SingleOrDefault();
+        private static DataRow Row(int id) => DaoTestDb.Commit("SELECT * FROM EAC_KSEF_FAKT_NAG WHERE ID = @P0", id).Rows.Cast<DataRow>().SingleOrDefault();
 
         private static int Status(DataRow row) => Convert.ToInt32(row["INTERNALSTATUS"]);
 
@@ -439,8 +439,8 @@ namespace ExternalAccountancy.Tests
         /// <summary>The test certificate as admin's KSeF certificate, removed afterwards if admin had none.</summary>
         private void StoreAdminCertificate()
         {
-            if (Sql("SELECT 1 FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1").Rows.Count == 0)
-                cleanups.Add(() => Sql("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1"));
+            if (DaoTestDb.Commit("SELECT 1 FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1").Rows.Count == 0)
+                cleanups.Add(() => DaoTestDb.Commit("DELETE FROM EAC_KSEF_CERT WHERE ID_UZYTKOWNIKA = 1"));
             new DaoUser().UpdateUserCert(null, 1, Encoding.UTF8.GetBytes(Data("ksef-user-cert.pem")), Encoding.UTF8.GetBytes(Data("ksef-user-key.pem")), KeyPassword, null, null, null);
         }
 
@@ -460,23 +460,6 @@ namespace ExternalAccountancy.Tests
             var sent = await ksef.GetSessionInvoicesStatus(session, token, status.InvoiceCount, status.FailedInvoiceCount, status.SuccessfulInvoiceCount);
             KSeFTool.AccessToken = null;
             return sent.OrderBy(i => i.OrdinalNumber).Select(i => i.KsefNumber).ToArray();
-        }
-
-        private static DataTable Sql(string sql)
-        {
-            var c = new Connection();
-            c.Open("company|DEMO");
-            var t = c.BeginWritableTransaction();
-            try
-            {
-                DataTable dt = Helpers.ExecuteSqlDT(c, sql);
-                t.Commit();
-                return dt;
-            }
-            finally
-            {
-                c.Close();
-            }
         }
     }
 }

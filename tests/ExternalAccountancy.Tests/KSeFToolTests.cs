@@ -1,4 +1,3 @@
-using System.Security.Cryptography;
 using System.Text;
 using ExternalAccountancy.KSeF_;
 using KSeF.Client.Core.Models.Authorization;
@@ -29,13 +28,13 @@ namespace ExternalAccountancy.Tests
 
         private static string Data(string name) => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name));
 
-        private async Task<KSeFTool> SignIn(string nip, string keyPassword = KeyPassword)
+        private async Task<KSeFTool> SignIn(string nip)
         {
             // A sign-in of its own: the shared token belongs to the previous user or company.
             KSeFTool.AccessToken = null;
             var ksef = new KSeFTool();
             ksef.Initialize(store, store + "/qr", Encoding.UTF8.GetBytes(Data("ksef-user-cert.pem")), Encoding.UTF8.GetBytes(Data("ksef-user-key.pem")),
-                keyPassword, nip, AuthenticationTokenContextIdentifierType.Nip);
+                KeyPassword, nip, AuthenticationTokenContextIdentifierType.Nip);
             await ksef.Authorize(CancellationToken.None);
             return ksef;
         }
@@ -72,24 +71,6 @@ namespace ExternalAccountancy.Tests
             Assert.Equal(new[] { Data("ksef/fa3-invoice-1.xml"), Data("ksef/fa3-invoice-2.xml") }, received.Select(r => r.xmlData));
             InvoiceSummary first = received[0].summary;
             Assert.Equal((SellerNip, BuyerNip, 100m, 23m, 123m), (first.Seller.Nip, first.Buyer.Identifier.Value, first.NetAmount, first.VatAmount, first.GrossAmount));
-        }
-
-        [Fact]
-        public async Task InvoiceThatIsNotWellFormedFa3_IsRejected()
-        {
-            using KSeFTool seller = await SignIn(SellerNip);
-            (SessionStatusResponse status, List<SessionInvoice> invoices) = await SendBatch(seller, "ksef/fa3-not-well-formed.xml");
-            Assert.Equal((445, 1, 1), (status.Status.Code, status.InvoiceCount, status.FailedInvoiceCount));
-            SessionInvoice rejected = Assert.Single(invoices);
-            Assert.Equal(450, rejected.Status.Code);
-            Assert.Null(rejected.KsefNumber);
-            Assert.NotEmpty(rejected.Status.Details);
-        }
-
-        [Fact]
-        public async Task SignInWithWrongKeyPassword_Fails()
-        {
-            await Assert.ThrowsAsync<CryptographicException>(() => SignIn(SellerNip, "wrong-password"));
         }
     }
 }

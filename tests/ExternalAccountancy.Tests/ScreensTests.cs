@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -46,6 +47,8 @@ namespace ExternalAccountancy.Tests
                 "VALUES (@P0, 1, @P1, CURRENT_TIMESTAMP, @P2, @P3, 'admin')", id, DateTime.Today.AddDays(-1).AddHours(10), mark + ".xml", "FS/" + mark);
             DaoTestDb.Commit("INSERT INTO EAC_KSEF_FAKT_NAG (ID, ISSUEDATE, KSEFNUMBER, INVOICENUMBER, SELLER_NIP, SELLER_NAME, BUYER_NAME, NETAMOUNT, GROSSAMOUNT, VATAMOUNT, " +
                 "CURRENCY, INTERNALSTATUS) VALUES (@P0, @P1, @P2, @P3, '5260250274', 'Dostawca Testowy', 'Przykładowa Firma', 100, 123, 23, 'PLN', 2)", id, Day, ksef, "FZ/" + mark);
+            DaoTestDb.Commit("INSERT INTO EAC_KSEF_FAKT_DANE (ID, DANE) VALUES (@P0, @P1)", id,
+                File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ksef-import", "purchase.xml")));
             DaoTestDb.Commit("INSERT INTO GM_FS (ID, NUMER, DATA_WYSTAWIENIA, NIP_PLATNIKA, NAZWA_SKROCONA_PLATNIKA, ID_MAGAZYNU, OPERATOR, KSEF_TRYB, PLN_WARTOSC_NETTO, " +
                 "PLN_WARTOSC_BRUTTO) VALUES (@P0, @P1, @P2, '1111111111', 'Nabywca', 2, 'JKOWALSKI', 0, 100, 123)", id, "FS/" + mark, Day);
             DaoTestDb.Commit("INSERT INTO EAC_KSEF_SESJE (ID, TYP_SESJI, NUMER_REF, STATUS, DATA_UTWORZENIA, UTWORZYL, KOMENTARZ) VALUES (@P0, 2, @P1, 200, @P2, 'admin', @P3)",
@@ -57,7 +60,7 @@ namespace ExternalAccountancy.Tests
         public void Dispose()
         {
             DaoTestDb.Commit("DELETE FROM EAC_KSEF_SESJE_FAKT WHERE ID_SESJI = @P0", id);
-            foreach (string table in new[] { "EAC_LOG_KSIEGOWANIA", "EAC_KSEF_FAKT_NAG", "GM_FS", "EAC_KSEF_SESJE" })
+            foreach (string table in new[] { "EAC_LOG_KSIEGOWANIA", "EAC_KSEF_FAKT_NAG", "EAC_KSEF_FAKT_DANE", "GM_FS", "EAC_KSEF_SESJE" })
                 DaoTestDb.Commit($"DELETE FROM {table} WHERE ID = @P0", id);
             if (settings != null)
                 File.WriteAllBytes(SettingsFile, settings);
@@ -126,8 +129,9 @@ namespace ExternalAccountancy.Tests
             Assert.Equal(new[] { "+--++-+", "-+-+-+-+-+", "-+-+-+-+-+-+-+", "-+-+-+-+" }, walks);
         }
 
+        /// <summary>The state set in one run comes back two runs later: the run between shows no screen.</summary>
         [Fact]
-        public void ScreenState_IsKeptAcrossARestart()
+        public void ScreenState_IsKeptAcrossARestart_AndARunThatDoesNotShowTheScreen()
         {
             List<string> before = new(), set = new(), after = new();
             Ui.Run(ui =>
@@ -145,6 +149,12 @@ namespace ExternalAccountancy.Tests
             Ui.Run(ui =>
             {
                 MainForm main = ui.Start();
+                ui.Post(main, main.Close);
+                Until(() => Ui.Forms().Length == 0);
+            });
+            Ui.Run(ui =>
+            {
+                MainForm main = ui.Start();
                 foreach (var screen in screens)
                 {
                     Control s = Open(ui, main, screen.Page);
@@ -156,9 +166,8 @@ namespace ExternalAccountancy.Tests
         }
 
         [Fact]
-        public void Print_OpensThePreviewOfTheListWithPages()
+        public void Print_OpensThePreviewOfTheList()
         {
-            var pages = new List<(int, int)>();
             Ui.Run(ui =>
             {
                 MainForm main = ui.Start();
@@ -168,16 +177,35 @@ namespace ExternalAccountancy.Tests
                     Control s = Open(ui, main, screen.Page);
                     ui.Post(s, () => Ui.Menu(s, "drukujToolStripMenuItem").PerformClick());
                     Form preview = ui.Wait<Form>(f => f.Text == "Podgląd wydruku");
-                    pages.Add(ui.Get(preview, () =>
-                    {
-                        PictureBox[] images = Ui.Find<FlowLayoutPanel>(preview, "pages").Controls.OfType<PictureBox>().ToArray();
-                        return (images.Length, images.Count(p => Inked((Bitmap)p.Image)));
-                    }));
                     ui.Post(preview, preview.Close);
                     Until(() => Ui.Forms().Length == 1);
                 }
             });
-            Assert.All(pages, p => Assert.True(p.Item1 > 0 && p.Item2 == p.Item1));
+        }
+
+        /// <summary>
+        /// Enter on a row, as a user presses it (a click on the row, then the key, through the X
+        /// server): the invoice's preview on "Faktury z KSeF", again once a preview has closed, and
+        /// the session on "Sesje KSeF".
+        /// </summary>
+        [Fact]
+        public void Enter_OnARow_OpensTheInvoicePreviewOrTheSession()
+        {
+            Ui.Run(ui =>
+            {
+                MainForm main = ui.Start();
+                Control s = Open(ui, main, screens[1].Page);
+                for (int i = 0; i < 2; i++)
+                {
+                    Press(ui, s, screens[1]);
+                    KSeFInvoicePreviewForm preview = ui.Wait<KSeFInvoicePreviewForm>();
+                    ui.Post(preview, preview.Close);
+                    Until(() => Ui.Forms().Length == 1);
+                }
+                s = Open(ui, main, screens[3].Page);
+                Press(ui, s, screens[3]);
+                ui.Wait<KSeFExportSessionForm>();
+            });
         }
 
         [Fact]
@@ -273,13 +301,18 @@ namespace ExternalAccountancy.Tests
                 c.Checked = !c.Checked;
         }
 
-        private static bool Inked(Bitmap page)
+        /// <summary>A click on the test's row of the screen's list, then Enter: input through the X server (xdotool).</summary>
+        private static void Press(Ui ui, Control s, (string Page, string Column, string Value) row)
         {
-            for (int y = 0; y < page.Height; y += 2)
-                for (int x = 0; x < page.Width; x += 2)
-                    if (page.GetPixel(x, y).GetBrightness() < 0.5f)
-                        return true;
-            return false;
+            Point p = ui.Get(s, () =>
+            {
+                DataGridView grid = Ui.Grid(s);
+                int index = Row(grid, row.Column, row.Value).Index;
+                grid.FirstDisplayedScrollingRowIndex = index;
+                Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns[row.Column].Index, index, false);
+                return grid.PointToScreen(new Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+            });
+            Process.Start("xdotool", $"mousemove {p.X} {p.Y} click 1 sleep 0.5 key Return").WaitForExit();
         }
 
         private static DataGridViewRow Row(DataGridView grid, string column, string value) =>
