@@ -20,7 +20,7 @@ namespace ExternalAccountancy.Tests
     /// The four screens of the main window, from the program's start: their lists, filters, state
     /// kept across a restart, print preview and copying a cell. Each test adds one row to each list
     /// (an import of yesterday; a received invoice, a host sales invoice and a sent session of
-    /// 2020-01-15) and starts with no saved screen state; both are put back afterwards.
+    /// 2020-01-15), removed afterwards, and starts and ends with no saved screen state.
     /// </summary>
     [Collection("Program")]
     public class ScreensTests : IDisposable
@@ -29,7 +29,6 @@ namespace ExternalAccountancy.Tests
         private static readonly string SettingsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExternalAccountancy.Main", @"Local\Default") + @"\UserSettings.xml";
         private readonly int id = DaoTestDb.NewId();
         private readonly string mark = DaoTestDb.NewName();
-        private readonly byte[] settings = File.Exists(SettingsFile) ? File.ReadAllBytes(SettingsFile) : null;
         /// <summary>Each screen's tab page, and the column and value that tell the test's row.</summary>
         private readonly (string Page, string Column, string Value)[] screens;
 
@@ -62,10 +61,7 @@ namespace ExternalAccountancy.Tests
             DaoTestDb.Commit("DELETE FROM EAC_KSEF_SESJE_FAKT WHERE ID_SESJI = @P0", id);
             foreach (string table in new[] { "EAC_LOG_KSIEGOWANIA", "EAC_KSEF_FAKT_NAG", "EAC_KSEF_FAKT_DANE", "GM_FS", "EAC_KSEF_SESJE" })
                 DaoTestDb.Commit($"DELETE FROM {table} WHERE ID = @P0", id);
-            if (settings != null)
-                File.WriteAllBytes(SettingsFile, settings);
-            else
-                File.Delete(SettingsFile);
+            File.Delete(SettingsFile);
         }
 
         [Fact]

@@ -34,7 +34,7 @@ namespace ExternalAccountancy.Tests
             Ui.Run(ui => ui.Until(forms =>
             {
                 Form login = forms.OfType<LoginForm>().FirstOrDefault();
-                Form main = forms.OfType<MainForm>().FirstOrDefault();
+                Form main = forms.OfType<MainForm>().FirstOrDefault(Ui.Shown);
                 if (login != null && step == 0)
                 {
                     Ui.Find<Button>(login, "btnOK").PerformClick();

@@ -133,8 +133,17 @@ namespace ExternalAccountancy.Tests
                 Find<TextBox>(login, "txtPassword").Text = "admin";
                 Find<Button>(login, "btnOK").PerformClick();
             });
-            return Wait<MainForm>();
+            MainForm main = Wait<MainForm>();
+            Until(forms => Shown(main));
+            return main;
         }
+
+        /// <summary>
+        /// Whether the main window has shown: its first screen has loaded its list. A close before
+        /// that runs inside the screen's Application.DoEvents (its first paint), and Mono's main
+        /// message loop then never ends.
+        /// </summary>
+        public static bool Shown(MainForm main) => Grid(Find<TabControl>(main, "tabScreens").SelectedTab).DataSource != null;
 
         /// <summary>Shows the screen's tab page; the screen loads on its first paint.</summary>
         public T Screen<T>(MainForm main, string page) where T : Control
