@@ -41,7 +41,7 @@ namespace ExternalAccountancy.Controls {
                 if (args.Cancel)
                     return false;
             }
-            Dispose(false);
+            Dispose(true);
             GC.SuppressFinalize(this);
             DestroyHandle();
             return true;
