@@ -356,7 +356,8 @@ namespace ExternalAccountancy.Controls
             // Ctrl+C copies only the display text of the focused cell, not the whole row.
             if (e.Control && e.KeyCode == Keys.C)
             {
-                Clipboard.SetText(gvList.GetFocusedDisplayText());
+                string focusedText = gvList.GetFocusedDisplayText();
+                if (!string.IsNullOrEmpty(focusedText)) Clipboard.SetText(focusedText);
                 e.Handled = true;
             }
             else if (e.KeyCode == Keys.Enter)
