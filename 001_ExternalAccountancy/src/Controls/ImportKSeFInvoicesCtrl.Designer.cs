@@ -219,7 +219,7 @@ namespace ExternalAccountancy.Controls
             this.cbxStatusN1.Properties.Caption = "Błędy zapisu nagłówka";
             this.cbxStatusN1.Size = new System.Drawing.Size(251, 20);
             this.cbxStatusN1.TabIndex = 41;
-            this.cbxStatusN1.ToolTip = "4";
+            this.cbxStatusN1.Tag = "4";
             this.cbxStatusN1.CheckedChanged += new System.EventHandler(this.cbxStatus_CheckedChanged);
             // 
             // cbxStatus3
