@@ -80,8 +80,8 @@ namespace ExternalAccountancy.KSeF_
             if (AccessToken != null)
             {
                 // Only the access token's expiry is compared with local time here. While either
-                // the access token or the refresh token is still valid, the method returns without
-                // loading the certificate or building services. Because AccessToken is static,
+                // the access token or the refresh token is still valid, an already initialized
+                // instance returns without loading the certificate or building services again. Because AccessToken is static,
                 // this check sees tokens obtained by any instance.
                 if (AccessToken.AccessTokenValidUntil.LocalDateTime < DateTime.Now)
                 {
@@ -95,12 +95,12 @@ namespace ExternalAccountancy.KSeF_
                     }
                     else
                     {
-                        return;
+                        if (_isInitialized) return;
                     }
                 }
                 else
                 {
-                    return;
+                    if (_isInitialized) return;
                 }
             }
 
