@@ -123,9 +123,9 @@ namespace ExternalAccountancy.Dao
                 accountDocNo = accountDocNo.Replace("$$$", accountDate.ToString("yyy"));
                 accountDocNo = accountDocNo.Replace("$$", accountDate.ToString("yy"));
                 // "@@" must go before "@", for the same reason as the year tokens. "MM" gives a
-                // two-digit month, for example "03", while "M" gives "3".
+                // two-digit month, for example "03", while "%M" gives "3".
                 accountDocNo = accountDocNo.Replace("@@", accountDate.ToString("MM"));
-                accountDocNo = accountDocNo.Replace("@", accountDate.ToString("M"));
+                accountDocNo = accountDocNo.Replace("@", accountDate.ToString("%M"));
 
 
                 accountDocFullNo = accountDocNo;

@@ -84,6 +84,17 @@ public class DaoMiscTests : IDisposable
     }
 
     [Fact]
+    public void AccountedDocumentIsNumberedByItsCodesMask()
+    {
+        // "@" is the month as it is, "@@" with a leading zero.
+        db.Sql("UPDATE R3_KODY_DOK SET NUM_MASKA = @P0 WHERE ID = 1", "FS/####/@/@@/$$$$");
+        var date = new DateTime(2026, 3, 14);
+        new DaoAccount { SqlConn = db.Tran.Connection }.InsertAccountDocument(db.Tran, 0, name, date, "FS", 1, 2, date, "W", date, -1, "", "", name, name, "", "", "", "", "", "PL",
+            false, false, false, false, false, null, null, null, -1, "test", out string number);
+        Assert.Matches(@"^FS/\d{4}/3/03/2026$", number);
+    }
+
+    [Fact]
     public void AttachmentIsReadByName()
     {
         using var attachments = new DaoTestDb("attachment|DEMO");
