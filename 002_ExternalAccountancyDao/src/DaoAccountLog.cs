@@ -180,6 +180,7 @@ namespace ExternalAccountancy.Dao
         )
         {
             int newId;
+            bool completed = false;
             // Write with NoWait makes a lock conflict fail at once instead of blocking.
             if (trans == null)
             {
@@ -290,15 +291,19 @@ namespace ExternalAccountancy.Dao
                     Helpers.ExecuteSql(this, sql, parameters);
                 }
 
+                completed = true;
                 return newId;
             }
             finally
             {
-                // Commit runs in finally, even when an insert threw, so with an own transaction
-                // any statements that already succeeded are committed.
+                // With an own transaction, commit only when every statement succeeded;
+                // otherwise roll back so no partial log entry is persisted.
                 if (trans == null)
                 {
-                    CommitTransaction();
+                    if (completed)
+                        CommitTransaction();
+                    else
+                        RollbackTransaction();
                     Close();
                 }
             }
