@@ -267,7 +267,7 @@ namespace ExternalAccountancy.Dao
         {
             Dictionary<string, DaoAccountPatterns> list = new Dictionary<string, DaoAccountPatterns>();
             XmlDocument xml = new XmlDocument();
-            string strXML = Encoding.UTF8.GetString(data);
+            string strXML = Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
             xml.LoadXml(strXML);
             // If this path is missing, patternsNode is null and the loop throws.
             XmlNode patternsNode = xml.SelectSingleNode("main/header/patterns");
@@ -298,17 +298,16 @@ namespace ExternalAccountancy.Dao
             {
                 if (opt.UseForContactType == 2)
                 {
-                    // The suffix is "-#" plus the symbol, but the cut always removes three
-                    // characters. That strips the whole suffix only for a one-character symbol:
+                    // The suffix is "-#" plus the symbol, and the cut removes that whole suffix:
                     // for "401-#K" it returns "401".
                     if (opt.AccountWn.EndsWith("-#" + customerSymbol))
                     {
-                        return opt.AccountWn.Substring(0, opt.AccountWn.Length - 3);
+                        return opt.AccountWn.Substring(0, opt.AccountWn.Length - 2 - customerSymbol.Length);
                     }
 
                     if (opt.AccountMa.EndsWith("-#" + customerSymbol))
                     {
-                        return opt.AccountMa.Substring(0, opt.AccountMa.Length - 3);
+                        return opt.AccountMa.Substring(0, opt.AccountMa.Length - 2 - customerSymbol.Length);
                     }
                 }
             }
