@@ -1660,7 +1660,7 @@ GROUP BY
                 string taxidNormalized = taxid.Trim().Replace("-", "").Replace(" ", "").ToUpper();
 
                 // Obsluga wariantu gdy numer podatku zawiera prefix kraju
-                string taxidWithPrefix = (string.IsNullOrEmpty(countryCode) ? "PL" : countryCode) + taxidNormalized;
+                string taxidWithPrefix = (string.IsNullOrEmpty(countryCode) ? "PL" : countryCode).ToUpper() + taxidNormalized;
 
                 // Matches either a bare number whose country, taken from NIP_KOD_KRAJU, then
                 // EU_CODE, then "PL", equals the code, or a stored number that already carries the
@@ -1811,6 +1811,7 @@ GROUP BY
             int emailId = -1;
             string accountNoPurchaser = "";
             string accountNoDeliverer = "";
+            bool completed = false;
 
             if (trans == null)
             {
@@ -2090,6 +2091,7 @@ GROUP BY
 
                 Common.Helpers.ExecuteSql(this, sql, sl);
 
+                completed = true;
                 return customerId;
             }
             
@@ -2097,7 +2099,7 @@ GROUP BY
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
+                    if (completed) CommitTransaction(); else RollbackTransaction();
                     Close();
                 }
             }
