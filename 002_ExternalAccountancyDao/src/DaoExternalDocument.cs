@@ -1103,16 +1103,16 @@ namespace ExternalAccountancy.Dao
 			}
 			else if (dataField == MARKER_CURRENCY)
 			{
-				return Convert.ToString(CurrencyCode).ToUpper();
+				return Convert.ToString(CurrencyCode)?.ToUpper() ?? string.Empty;
 
 			}
 			else if (dataField == MARKER_CUSTOMER_TYPE)
 			{
-				return Convert.ToString(CustomerType).ToUpper();
+				return Convert.ToString(CustomerType)?.ToUpper() ?? string.Empty;
 			}
 			else if (dataField == MARKER_DOCUMENT_SUBTYPE)
 			{
-				return Convert.ToString(DocumentSubtype).ToUpper();
+				return Convert.ToString(DocumentSubtype)?.ToUpper() ?? string.Empty;
 			}
 			else if (dataField == MARKER_WAREHOUSE_NUMBER)
 			{
@@ -1560,10 +1560,10 @@ namespace ExternalAccountancy.Dao
 						dao.InsertDecree(dao.SqlTran, accountDocId, this.CurrencyCode, accountWn, accountMa,
 							amountPLN, amountCRN, descr, financialYearId, settlementId);
 						cnt++;
-						amount_percent = 100;
 					}
 				}
 				while (cnt < repeater);
+				amount_percent = 100;
 
 			}
 		}
@@ -2432,9 +2432,9 @@ namespace ExternalAccountancy.Dao
 										this.CurrencyCode, amountCRN, -1, this.CurrencyCode, amountM_att_CRN,
 										-1, descr, be.Comments, settlementId, _operator);
 					cnt++;
-					amount_percent = 100;
 				}
 				while (cnt < repeater);
+				amount_percent = 100;
 			}
 			#endregion StoreBookEntry
 		}
