@@ -169,6 +169,7 @@ namespace ExternalAccountancy.Dao
             catch
             {
                 RollbackTransaction();
+                throw;
             }
             finally
             {
@@ -194,6 +195,7 @@ namespace ExternalAccountancy.Dao
             catch
             {
                 RollbackTransaction();
+                throw;
             }
             finally
             {
@@ -221,6 +223,7 @@ namespace ExternalAccountancy.Dao
             catch
             {
                 RollbackTransaction();
+                throw;
             }
             finally
             {

@@ -56,7 +56,7 @@ public class DaoMiscTests : IDisposable
         {
             Assert.False(dao.SettingExists(null, name));
             dao.InsertSettingItem(name, "1");
-            dao.InsertSettingItem(name, "2"); // a name already there: rolled back, the first value stays
+            Assert.ThrowsAny<FbException>(() => dao.InsertSettingItem(name, "2")); // a name already there: rolled back and told, the first value stays
             Assert.Equal("1", dao.GetSettingItemDb(null, name));
             dao.UpdateSettingItem(name, "3");
             Assert.True(dao.SettingExists(null, name));
