@@ -207,9 +207,9 @@ namespace ExternalAccountancy.Dao
 			if (node2 != null) netto = Convert.ToDecimal(node2.InnerXml, new System.Globalization.CultureInfo("en-US"));
 			node2 = node.SelectSingleNode("*[local-name()='P_14_5']");
 			if (node2 != null) vat = Convert.ToDecimal(node2.InnerXml, new System.Globalization.CultureInfo("en-US"));
-			// This rate has no mapping, so any non-zero net and VAT pair here aborts the import
+			// This rate has no mapping, so any non-zero net or VAT amount here aborts the import
 			// with an exception.
-			if (netto != 0 && vat != 0)
+			if (netto != 0 || vat != 0)
 			{
 				throw new Exception("Nieobsługiwane pole JPK/P_13_5");
 			}
