@@ -303,7 +303,11 @@ namespace ExternalAccountancy.Dao
                 #endregion
 
                 #region Podatek 0% eksport
-                else if (n2.Name == (prefix + "K_21")) { continue; }
+                else if (n2.Name == (prefix + "K_21"))
+                {
+                    if (Convert.ToDecimal(n2.InnerXml, new System.Globalization.CultureInfo("en-US")) != 0)
+                        throw new Exception("Nieobsługiwany rodzaj kwoty " + n2.Name);
+                }
                 #endregion
 
                 #region Podatek - WNT
@@ -394,7 +398,7 @@ namespace ExternalAccountancy.Dao
                 else if (n2.Name.StartsWith(prefix + "K_"))
                 {
                     Decimal v = Convert.ToDecimal(n2.InnerXml, new System.Globalization.CultureInfo("en-US"));
-                    if (v > 0)
+                    if (v != 0)
                         throw new Exception("Nieobsługiwany rodzaj kwoty " + n2.Name);
                 }
             }
