@@ -1380,12 +1380,20 @@ namespace ExternalAccountancy.Dao
                 eparams.Add("@ID", id);
 
                 Helpers.ExecuteSql(this, insertSql, eparams);
+
+                if (trans == null)
+                    this.CommitTransaction();
+            }
+            catch
+            {
+                if (trans == null)
+                    this.RollbackTransaction();
+                throw;
             }
             finally
             {
                 if (trans == null)
                 {
-                    this.CommitTransaction();
                     this.Close();
                 }
             }
