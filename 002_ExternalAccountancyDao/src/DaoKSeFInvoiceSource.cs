@@ -174,7 +174,7 @@ namespace ExternalAccountancy.Dao
 
 								    if (faktura.Podmiot2.DaneIdentyfikacyjne.NIPSpecified)
 								    {
-									    res.CustomerTaxidCountry = faktura.Podmiot2.DaneIdentyfikacyjne.KodKraju;
+									    res.CustomerTaxidCountry = faktura.Podmiot2.DaneIdentyfikacyjne.KodKraju ?? "PL";
 									    res.CustomerTaxid = faktura.Podmiot2.DaneIdentyfikacyjne.NIP;
 								    }
                                     else if(faktura.Podmiot2.DaneIdentyfikacyjne.NrVatUE != null && faktura.Podmiot2.DaneIdentyfikacyjne.KodUESpecified)
@@ -437,7 +437,7 @@ namespace ExternalAccountancy.Dao
                             FaTypeFaWiersz last = rows.First();
 
                             bool returnsNetto = last.P_9A != null;
-                            if (!returnsNetto && last.P_9B == null && last.P_11 != null && last.P_11Vat != null)
+                            if (!returnsNetto && last.P_9B == null && last.P_11 != null && (last.P_11Vat != null || last.P_11A == null))
                             {
                                 returnsNetto = true;
                             }
@@ -466,6 +466,7 @@ namespace ExternalAccountancy.Dao
                                 
                                 FaTypeFaWiersz obcRow = new FaTypeFaWiersz();
                                 obcRow.NrWierszaFa = new TNaturalny() { Value = ++ordMax };
+                                obcRow.KursWaluty = last.KursWaluty;
                                 obcRow.P_7 = new TZnakowy512() { Value = obc.Powod.Value + " (obciążenie)" };
                                 // Charges are always posted under the exempt rate (Zw, id 6).
                                 // Because they carry no VAT, the net and gross amounts are both
@@ -519,6 +520,10 @@ namespace ExternalAccountancy.Dao
                         }
 
 
+                    }
+                    else
+                    {
+                        throw new Exception("Brak pozycji w Fa->FaWiersz");
                     }
                 } else //AmountSource != 0
                 {
@@ -846,12 +851,13 @@ namespace ExternalAccountancy.Dao
                     // without a rate reset it to 1, so rows with mixed rates are not averaged.
                     _currencyRate = itemCurrencyRate;
 
-                    // A row counts as net when it has a net unit price, or when it has only net
-                    // and VAT line values with no gross price. Otherwise it counts as gross.
+                    // A row counts as net when it has a net unit price, or when it has a net line
+                    // value with no gross unit price and either a VAT line value or no gross line
+                    // value. Otherwise it counts as gross.
                     // Because this is reassigned per row, the last row decides how the group total
                     // is recomputed below.
                     returnsNetto = item.P_9A != null;
-                    if (!returnsNetto && item.P_9B == null && item.P_11 != null && item.P_11Vat != null)
+                    if (!returnsNetto && item.P_9B == null && item.P_11 != null && (item.P_11Vat != null || item.P_11A == null))
                     {
                         returnsNetto = true;
                     }

@@ -246,8 +246,10 @@ namespace ExternalAccountancy.Tests
         [Fact]
         public void Register_TheSelectedOrAllReady_ThenVerifyPutsBackOneWhoseDocumentIsGone()
         {
-            // Numbers of their own: registering skips a number the host already has.
-            int first = Invoice(1, kind: kindFZ, number: $"FZ/T/{Guid.NewGuid():N}"), second = Invoice(1, kind: kindFZ, number: $"FZ/T/{Guid.NewGuid():N}");
+            // Numbers of their own: registering skips a number the host already has. The second's
+            // second row gives only its net value (no unit price).
+            int first = Invoice(1, kind: kindFZ, number: $"FZ/T/{Guid.NewGuid():N}"),
+                second = Invoice(1, kind: kindFZ, number: $"FZ/T/{Guid.NewGuid():N}", xml: Data("purchase.xml").Replace("<P_9A>25.00</P_9A>", ""));
             OnScreen(s =>
             {
                 Select(s, "KSEFNUMBER", first);
@@ -413,13 +415,13 @@ namespace ExternalAccountancy.Tests
         private static string NewKsefNumber() => $"{Seller}-20260210-{Guid.NewGuid():N}".Substring(0, 32).ToUpperInvariant() + "-00";
 
         /// <summary>An invoice as a download saves it: its header and its FA(3) XML.</summary>
-        private int Invoice(int status, string file = "purchase.xml", int kind = -1, string number = "FZ/7/2026")
+        private int Invoice(int status, string file = "purchase.xml", int kind = -1, string number = "FZ/7/2026", string xml = null)
         {
             bool kor = file == "correction.xml";
             int id = dao.InsertInvoiceHeader(null, new DateTime(2026, 2, 10), DateTime.Now, DateTime.Now, DateTime.Now, NewKsefNumber(), kor ? "KFZ/2/2026" : number,
                 Seller, "Dostawca Testowy Sp. z o.o.", "Nip", "9876543210", "Przykładowa Firma Spółka z o.o.", kor ? -20m : 150m, kor ? -24.6m : 177m, kor ? -4.6m : 27m,
                 "PLN", "Online", kor ? "Kor" : "Vat", "FA (3)", "1-0E", "FA", false, false, "", status, DateTime.Now, "test", kind);
-            dao.InsertInvoiceData(null, id, Encoding.UTF8.GetBytes(Data(file).Replace("FZ/7/2026", number)));
+            dao.InsertInvoiceData(null, id, Encoding.UTF8.GetBytes((xml ?? Data(file)).Replace("FZ/7/2026", number)));
             invoices.Add(id);
             return id;
         }
