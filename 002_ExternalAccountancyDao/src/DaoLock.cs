@@ -22,6 +22,11 @@ public class DaoLock : Connection
             // give the same name.
             bookmarks.Add("@NAZWA", $"{context}{id}");
 
+            if (trans != null)
+            {
+                SqlConn = trans.Connection;
+                SqlTran = trans;
+            }
             Helpers.ExecuteSql(this, sql, bookmarks);
 
             return true;
