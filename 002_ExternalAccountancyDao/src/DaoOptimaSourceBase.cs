@@ -23,6 +23,8 @@ public class DaoOptimaSourceBase
         {"0,00|nie podlega", 7},
         {"0|nie podlega", 7},
         {"0|zwolniona", 6},
+        {"0,00|zwolniona", 6},
+        {"0,00|opodatkowana", 8},
         {"0|opodatkowana", 8},
     };
 
@@ -77,9 +79,9 @@ public class DaoOptimaSourceBase
         }
         else
         {
-            // Rounded per position to 2 places. Example: 100,00 × 4,2 × 1 = 420,00 PLN.
-            result.AmountNettoPln = Math.Round(result.AmountNettoCurrency * doc.CurrencyRate * doc.CurrencyMultiple, 2);
-            result.AmountVatPln = Math.Round(result.AmountVatCurrency * doc.CurrencyRate * doc.CurrencyMultiple, 2);
+            // Rounded per position to 2 places. Example: 100,00 × 4,2 ÷ 1 = 420,00 PLN.
+            result.AmountNettoPln = Math.Round(result.AmountNettoCurrency * doc.CurrencyRate / doc.CurrencyMultiple, 2);
+            result.AmountVatPln = Math.Round(result.AmountVatCurrency * doc.CurrencyRate / doc.CurrencyMultiple, 2);
 
             // Gross PLN is the sum of rounded parts, so it may differ by a cent from converting
             // gross directly.
