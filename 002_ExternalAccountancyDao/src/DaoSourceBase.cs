@@ -59,7 +59,7 @@ namespace ExternalAccountancy.Dao
                         doc.CustomerZipcode = parts1[0];
 
                     bool number = false;
-                    for (int i = 1; i < parts1.Length; i++)
+                    for (int i = IsZipcode(parts1[0]) ? 1 : 0; i < parts1.Length; i++)
                     {
                         if (IsLocalNumber(parts1[i]))
                             number = true;
