@@ -1049,13 +1049,20 @@ namespace ExternalAccountancy.Dao
                     Helpers.ExecuteSql(this, sql, sl);
                 }
 
+                if (trans == null)
+                    CommitTransaction();
                 return id;
+            }
+            catch
+            {
+                if (trans == null)
+                    RollbackTransaction();
+                throw;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
                     Close();
                 }
             }
@@ -1198,13 +1205,20 @@ namespace ExternalAccountancy.Dao
                     Helpers.ExecuteSql(this, sql, sl);
                 }
 
+                if (trans == null)
+                    CommitTransaction();
                 return id;
+            }
+            catch
+            {
+                if (trans == null)
+                    RollbackTransaction();
+                throw;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
                     Close();
                 }
             }
@@ -1577,13 +1591,20 @@ namespace ExternalAccountancy.Dao
                     Helpers.ExecuteSql(this, sql, sl);
                 }
 
+                if (trans == null)
+                    CommitTransaction();
                 return id;
+            }
+            catch
+            {
+                if (trans == null)
+                    RollbackTransaction();
+                throw;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
                     Close();
                 }
             }
