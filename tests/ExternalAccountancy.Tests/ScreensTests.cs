@@ -217,9 +217,16 @@ namespace ExternalAccountancy.Tests
                     copied.Add(ui.Get(s, () =>
                     {
                         DataGridView grid = Ui.Grid(s);
-                        grid.CurrentCell = Row(grid, column, value).Cells[column];
+                        DataGridViewRow row = Row(grid, column, value);
+                        grid.CurrentCell = row.Cells[column];
                         Clipboard.Clear();
                         Ui.Key(grid, Keys.Control | Keys.C);
+                        // An empty cell copies nothing (the sessions' list says so in a message).
+                        if (page != "tpExportKSeFSessions")
+                        {
+                            grid.CurrentCell = row.Cells.Cast<DataGridViewCell>().First(c => Convert.ToString(c.FormattedValue) == "");
+                            Ui.Key(grid, Keys.Control | Keys.C);
+                        }
                         return Clipboard.GetText();
                     }));
                 }

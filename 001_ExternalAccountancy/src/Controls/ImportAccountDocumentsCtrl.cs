@@ -480,7 +480,8 @@ namespace ExternalAccountancy.Controls {
             // Copies only the focused cell's display text. Handled stops the grid's own key
             // processing.
             if (e.Control && e.KeyCode == Keys.C) {
-                Clipboard.SetText(gvList.GetFocusedDisplayText());
+                if (!string.IsNullOrEmpty(gvList.GetFocusedDisplayText()))
+                    Clipboard.SetText(gvList.GetFocusedDisplayText());
                 e.Handled = true;
             }
         }

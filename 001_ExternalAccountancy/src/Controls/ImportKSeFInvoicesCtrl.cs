@@ -407,7 +407,8 @@ namespace ExternalAccountancy.Controls
             // Copies the focused cell's display text, formatted as shown in the grid.
             if (e.Control && e.KeyCode == Keys.C)
             {
-                Clipboard.SetText(gvList.GetFocusedDisplayText());
+                if (!string.IsNullOrEmpty(gvList.GetFocusedDisplayText()))
+                    Clipboard.SetText(gvList.GetFocusedDisplayText());
                 e.Handled = true;
 
             }

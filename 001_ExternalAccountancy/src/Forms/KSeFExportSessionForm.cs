@@ -295,7 +295,7 @@ namespace ExternalAccountancy.Forms
                 if ((gvList.FocusedColumn != null) && (gvList.FocusedRowHandle >= 0))
                 {
                     object value = gvList.GetFocusedRowCellValue(gvList.FocusedColumn);
-                    if (value != null)
+                    if (!string.IsNullOrEmpty(value?.ToString()))
                     {
                         Clipboard.SetText(value.ToString());
                     }
