@@ -793,6 +793,7 @@ GROUP BY
                 SqlTran = trans;
             }
 
+            bool completed = false;
             try
             {
 
@@ -968,13 +969,14 @@ GROUP BY
                 }
                 #endregion
 
+                completed = true;
                 return customeId;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
+                    if (completed) CommitTransaction(); else RollbackTransaction();
                     Close();
                 }
 

@@ -1115,13 +1115,20 @@ namespace ExternalAccountancy.Dao
                     Helpers.ExecuteSql(this, sql, sl);
                 }
 
+                if (trans == null)
+                    CommitTransaction();
                 return id;
+            }
+            catch
+            {
+                if (trans == null)
+                    RollbackTransaction();
+                throw;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
                     Close();
                 }
             }
