@@ -793,6 +793,7 @@ GROUP BY
                 SqlTran = trans;
             }
 
+            bool completed = false;
             try
             {
 
@@ -968,13 +969,14 @@ GROUP BY
                 }
                 #endregion
 
+                completed = true;
                 return customeId;
             }
             finally
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
+                    if (completed) CommitTransaction(); else RollbackTransaction();
                     Close();
                 }
 
@@ -1660,7 +1662,7 @@ GROUP BY
                 string taxidNormalized = taxid.Trim().Replace("-", "").Replace(" ", "").ToUpper();
 
                 // Obsluga wariantu gdy numer podatku zawiera prefix kraju
-                string taxidWithPrefix = (string.IsNullOrEmpty(countryCode) ? "PL" : countryCode) + taxidNormalized;
+                string taxidWithPrefix = (string.IsNullOrEmpty(countryCode) ? "PL" : countryCode).ToUpper() + taxidNormalized;
 
                 // Matches either a bare number whose country, taken from NIP_KOD_KRAJU, then
                 // EU_CODE, then "PL", equals the code, or a stored number that already carries the
@@ -1811,6 +1813,7 @@ GROUP BY
             int emailId = -1;
             string accountNoPurchaser = "";
             string accountNoDeliverer = "";
+            bool completed = false;
 
             if (trans == null)
             {
@@ -2090,6 +2093,7 @@ GROUP BY
 
                 Common.Helpers.ExecuteSql(this, sql, sl);
 
+                completed = true;
                 return customerId;
             }
             
@@ -2097,7 +2101,7 @@ GROUP BY
             {
                 if (trans == null)
                 {
-                    CommitTransaction();
+                    if (completed) CommitTransaction(); else RollbackTransaction();
                     Close();
                 }
             }

@@ -56,7 +56,7 @@ public class DaoMiscTests : IDisposable
         {
             Assert.False(dao.SettingExists(null, name));
             dao.InsertSettingItem(name, "1");
-            dao.InsertSettingItem(name, "2"); // a name already there: rolled back, the first value stays
+            Assert.ThrowsAny<FbException>(() => dao.InsertSettingItem(name, "2")); // a name already there: rolled back and told, the first value stays
             Assert.Equal("1", dao.GetSettingItemDb(null, name));
             dao.UpdateSettingItem(name, "3");
             Assert.True(dao.SettingExists(null, name));
@@ -81,6 +81,17 @@ public class DaoMiscTests : IDisposable
         Assert.Equal(-1, dao.GetFinancialYearId(null, 1999));
         dao.SetUserContext(db.Tran, "ADMINISTRATOR");
         Assert.Equal("ADMINIST", dao.GetUserContext(db.Tran));
+    }
+
+    [Fact]
+    public void AccountedDocumentIsNumberedByItsCodesMask()
+    {
+        // "@" is the month as it is, "@@" with a leading zero.
+        db.Sql("UPDATE R3_KODY_DOK SET NUM_MASKA = @P0 WHERE ID = 1", "FS/####/@/@@/$$$$");
+        var date = new DateTime(2026, 3, 14);
+        new DaoAccount { SqlConn = db.Tran.Connection }.InsertAccountDocument(db.Tran, 0, name, date, "FS", 1, 2, date, "W", date, -1, "", "", name, name, "", "", "", "", "", "PL",
+            false, false, false, false, false, null, null, null, -1, "test", out string number);
+        Assert.Matches(@"^FS/\d{4}/3/03/2026$", number);
     }
 
     [Fact]
