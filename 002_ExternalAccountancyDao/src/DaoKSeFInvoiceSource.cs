@@ -279,7 +279,7 @@ namespace ExternalAccountancy.Dao
                     {
                         // Without invoice rows, the order rows are converted so the same row-based
                         // calculation can run.
-                        faktura.Fa.FaWiersz = TorrotiaToInvoiceRows(faktura.Fa.Zamowienie.ZamowienieWiersz);
+                        faktura.Fa.FaWiersz = OrderRowsToInvoiceRows(faktura.Fa.Zamowienie.ZamowienieWiersz);
                         rows = faktura.Fa.FaWiersz.ToList();
                     }
                     
@@ -728,7 +728,7 @@ namespace ExternalAccountancy.Dao
             return res;
         }
 
-        public static FaTypeFaWiersz[] TorrotiaToInvoiceRows(FaTypeZamowienieZamowienieWiersz[] orderRows)
+        public static FaTypeFaWiersz[] OrderRowsToInvoiceRows(FaTypeZamowienieZamowienieWiersz[] orderRows)
         {
             List<FaTypeFaWiersz> res = new List<FaTypeFaWiersz>();
 
