@@ -751,10 +751,10 @@ namespace ExternalAccountancy.Dao
         /// Finds a journal by module and code and returns its first row, or null when there is
         /// none.
         /// </summary>
-        public DataRow GetDaybook(FbTransaction trans, string daybookSymbol,int moule)
+        public DataRow GetDaybook(FbTransaction trans, string daybookSymbol,int module)
         {
 
-            string sql = string.Format("SELECT ID, NUM_MASKA, NUM_SPOSOB, RODZAJ_DOKUMENTU FROM R3_KODY_DOK WHERE MODUL = {0} AND KOD = '{1}' ",moule, EscapeSql(daybookSymbol));
+            string sql = string.Format("SELECT ID, NUM_MASKA, NUM_SPOSOB, RODZAJ_DOKUMENTU FROM R3_KODY_DOK WHERE MODUL = {0} AND KOD = '{1}' ",module, EscapeSql(daybookSymbol));
 
             // With no transaction, the method opens its own connection and read transaction, then
             // commits and closes it in finally. With a transaction, it borrows that transaction's

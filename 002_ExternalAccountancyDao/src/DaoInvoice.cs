@@ -265,7 +265,7 @@ namespace ExternalAccountancy.Dao
         /// those whose TYP_DOKUMENTU matches, because ID_DOKUMENTU alone does not identify the
         /// document.
         /// </summary>
-        public DataTable GetInvoicePayments(FbTransaction trans, int id, List<int> docKype)
+        public DataTable GetInvoicePayments(FbTransaction trans, int id, List<int> docTypes)
         {
             if (trans == null)
             {
@@ -312,7 +312,7 @@ namespace ExternalAccountancy.Dao
                         BANK_NAZWA
                     FROM R3_SP_PLATNOSCI
                     WHERE 
-                        ID_DOKUMENTU = {0} AND TYP_DOKUMENTU IN ({1})", id, string.Join(",", docKype));
+                        ID_DOKUMENTU = {0} AND TYP_DOKUMENTU IN ({1})", id, string.Join(",", docTypes));
                 var payments = Helpers.ExecuteSqlDT(this, query);
 
                 return payments;
