@@ -143,7 +143,7 @@ INSERT INTO R3_USERS (ID, NAME, IDENTIFIER) VALUES (2, 'Jan Kowalski', 'JKOWALSK
 INSERT INTO RS_GENERATORY (ID, WARTOSC, OKRES, MASKA) VALUES (1, 0, 'R', 'KS/$$$$/####');
 INSERT INTO RS_GENERATORY (ID, WARTOSC, OKRES, MASKA) VALUES (2, 0, 'N', 'SN/######');
 
--- What registering imported documents needs (001_ExternalAccountancy/Patterns/patterns.xml): the daybook
+-- What registering imported documents needs (ExternalAccountancy/Patterns/patterns.xml): the daybook
 -- codes of the patterns (DAYBOOK_SYMBOL), their accounts in every accounting year, the VAT register names.
 INSERT INTO R3_KODY_DOK (ID, MODUL, KOD, NUM_MASKA, NUM_SPOSOB, ROK_OBRACHUNKOWY, DOSTEPNY, RODZAJ_DOKUMENTU) VALUES (1, 3, 'FS', 'FS/####/@@/$$$$', 0, 0, 1, 0);
 INSERT INTO R3_KODY_DOK (ID, MODUL, KOD, NUM_MASKA, NUM_SPOSOB, ROK_OBRACHUNKOWY, DOSTEPNY, RODZAJ_DOKUMENTU) VALUES (2, 3, 'FZ', 'FZ/####/@@/$$$$', 0, 0, 1, 2);
