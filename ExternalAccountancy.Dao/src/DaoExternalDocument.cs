@@ -1563,7 +1563,6 @@ namespace ExternalAccountancy.Dao
 					}
 				}
 				while (cnt < repeater);
-				amount_percent = 100;
 
 			}
 		}
@@ -2434,7 +2433,6 @@ namespace ExternalAccountancy.Dao
 					cnt++;
 				}
 				while (cnt < repeater);
-				amount_percent = 100;
 			}
 			#endregion StoreBookEntry
 		}
