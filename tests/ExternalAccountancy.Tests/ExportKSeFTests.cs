@@ -201,6 +201,44 @@ namespace ExternalAccountancy.Tests
         }
 
         [Fact]
+        public void FailedUpload_LeavesTheSessionToRegisterAgain()
+        {
+            // The service can't open the batch session while its store's sessions folder is a file.
+            string store = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["AppSettings.KSeFUrl"], "sessions"), kept = store + "." + doc;
+            if (Directory.Exists(store))
+                Directory.Move(store, kept);
+            File.WriteAllText(store, "");
+            try
+            {
+                Ui.Run(ui =>
+                {
+                    MainForm main = ui.Start();
+                    ExportKSeFSessionsCtrl sessions = ui.Screen<ExportKSeFSessionsCtrl>(main, "tpExportKSeFSessions");
+                    ui.Post(sessions, () => Ui.Find<Button>(sessions, "btnImport").PerformClick());
+                    Pick(ui, 0, 1);
+                    ErrorReportForm error = ui.Wait<ErrorReportForm>(timeoutMs: 60000);
+                    File.Delete(store);
+                    if (Directory.Exists(kept))
+                        Directory.Move(kept, store);
+                    ui.Post(error, () => error.Close());
+
+                    KSeFExportSessionForm session = ui.Wait<KSeFExportSessionForm>(f => Ui.Forms().Length == 2);
+                    Assert.Equal("Niewysłana; ; Zarejestruj w KSeF", Texts(ui, session, "txtStatus", "txtReferenceNo", "btnCheckStatus"));
+                    ui.Post(session, () => Ui.Find<Button>(session, "btnCheckStatus").PerformClick());
+                    Assert.Contains("Czy pobrać status sesji KSeF?", ui.Answer(DialogResult.Yes, 60000));
+                    ui.Wait<KSeFExportSessionForm>(f => Ui.Find<Control>(f, "lbSucessfully").Text == "Przetworzone: 2" && Ui.Forms().Length == 2);
+                });
+            }
+            finally
+            {
+                if (File.Exists(store))
+                    File.Delete(store);
+                if (Directory.Exists(kept))
+                    Directory.Move(kept, store);
+            }
+        }
+
+        [Fact]
         public void LockedDocument_RejectedInvoice_AndLinkingToAnInvoiceInKSeF()
         {
             string dir = Path.Combine(Path.GetTempPath(), "eac-link-" + doc);

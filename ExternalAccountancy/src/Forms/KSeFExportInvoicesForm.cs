@@ -133,7 +133,7 @@ namespace ExternalAccountancy.Forms
                 {
                     var inv = xmlInvoices[key];
 
-                    inv.statusCode = 100;
+                    inv.statusCode = 1;
 
                     // This turns the Base64 hash into Base64url for the link: "ab+/cd==" becomes
                     // "ab-_cd".
@@ -158,14 +158,16 @@ namespace ExternalAccountancy.Forms
                     xmls.Add(inv.xml);
                 }
 
-                // The session row and its invoices are stored before the upload with an empty
-                // reference. UpdateSessionReference fills it in only after SendInvoiceBatch
-                // returns, so a failed upload leaves the row without a reference.
-                sessionId = daoKSeF.InsertSession(transaction: null, sessionType: 2, sessionRef: "", status: 100, time: DateTime.Now, user: LogUser.Name);
+                // The session row (status 0) and its invoices (status 1, waiting) are stored
+                // before the upload with an empty reference. The invoices' status 100 and the
+                // reference are stored only after SendInvoiceBatch returns, so a failed upload
+                // leaves a session that "Zarejestruj w KSeF" sends again.
+                sessionId = daoKSeF.InsertSession(transaction: null, sessionType: 2, sessionRef: "", status: 0, time: DateTime.Now, user: LogUser.Name);
                 daoKSeF.StoreSessionInvoices(sessionId, xmlInvoices, LogUser.Name, DateTime.Now);
 
                 string batchSessionRef = await ksef.SendInvoiceBatch(KSeFTool.AccessToken.AccessToken, xmls, CTS.Token);
 
+                daoKSeF.StoreSessionInvoices(sessionId, xmlInvoices.Keys.ToDictionary(key => key, key => 100), LogUser.Name, DateTime.Now);
                 daoKSeF.UpdateSessionReference(transaction: null, sessionId, batchSessionRef);
 
                 lbMessage.Text = "Zamykanie sesji wsadowej...";
